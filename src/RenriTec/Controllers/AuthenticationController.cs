@@ -6,6 +6,7 @@ using RenriTec.DataAccess;
 using RenriTec.Model;
 using RenriTec.ServerInterface;
 using Xamarin.Auth;
+using OAuth2Authenticator = Xamarin.Auth.OAuth2Authenticator;
 using Xamarin.Essentials;
 
 namespace RenriTec.Controllers

@@ -9,5 +9,6 @@ namespace RenriTec.Controllers
 		NotSameChallenge,
 		NotYetStarted,
 		Running,
+		Resumable,
 	}
 }

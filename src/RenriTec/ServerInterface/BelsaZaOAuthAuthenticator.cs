@@ -13,6 +13,7 @@ using RenriTec.Controllers;
 using RenriTec.Model;
 using RenriTec.ServerInterface;
 using Xamarin.Auth;
+using OAuth2Authenticator = Xamarin.Auth.OAuth2Authenticator;
 using Xamarin.Essentials;
 
 namespace RenriTec.ServerInterface
@@ -205,7 +206,7 @@ namespace RenriTec.ServerInterface
         private bool AccountExpired()
         {
             UtcDateTimeProvider provider = new UtcDateTimeProvider();
-            long utcNow = provider.GetNow().ToUnixTimeSeconds();
+            long utcNow = new DateTimeOffset(provider.GetNow()).ToUnixTimeSeconds();
             int expiresIn = int.Parse(UserAccount.Properties["expires_in"]);
             long createdAt = long.Parse(UserAccount.Properties["created_at"]);
             if ((createdAt + expiresIn) < utcNow)
