@@ -1,6 +1,7 @@
 using Android.Content;
 using Android.Gms.Location;
 using Android.Locations;
+using Location = Android.Locations.Location;
 using Android.OS;
 using Android.Runtime;
 using System;

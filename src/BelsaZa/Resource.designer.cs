@@ -1,9 +1,310 @@
+[assembly: global::Android.Runtime.ResourceDesignerAttribute("BelsaZa.Resource", IsApplication=true)]
+
 namespace BelsaZa
 {
     public partial class Resource
     {
+        public partial class Color
+        {
+            public const int tracking_header_finished = 2131034112;
+
+            static Color()
+            {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+
+            private Color()
+            {
+            }
+        }
+
+        public partial class Drawable
+        {
+            public const int all_activities = 2130837504;
+            public const int bg_header = 2130837505;
+            public const int header_cycling = 2130837506;
+            public const int header_running = 2130837507;
+            public const int header_swimming = 2130837508;
+            public const int ic_activity = 2130837509;
+            public const int ic_cycling = 2130837510;
+            public const int ic_launcher = 2130837511;
+            public const int ic_run = 2130837512;
+            public const int ic_swimming = 2130837513;
+            public const int tracking_header = 2130837514;
+            public const int tracking_not_started_header = 2130837515;
+            public const int wf = 2130837516;
+
+            static Drawable()
+            {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+
+            private Drawable()
+            {
+            }
+        }
+
+        public partial class Id
+        {
+            public const int activityLabel = 2131296278;
+            public const int activityList = 2131296294;
+            public const int activityName = 2131296296;
+            public const int adoption = 2131296272;
+            public const int bike_button = 2131296310;
+            public const int brandcountry = 2131296290;
+            public const int capitalContact = 2131296273;
+            public const int challenge_list_menu_manual_sync = 2131296323;
+            public const int challengeDescr = 2131296301;
+            public const int challengeImg = 2131296299;
+            public const int challengeName = 2131296300;
+            public const int challengeRowImage = 2131296258;
+            public const int challengeRowInfo = 2131296260;
+            public const int challengeRowTitle = 2131296259;
+            public const int challengesList = 2131296257;
+            public const int create_challenge = 2131296325;
+            public const int create_challenge_button = 2131296326;
+            public const int go_button = 2131296315;
+            public const int godfatherImage = 2131296270;
+            public const int godfatherKilometer = 2131296271;
+            public const int gradientImageView = 2131296256;
+            public const int helpInformaion = 2131296267;
+            public const int hiddenActivityId = 2131296295;
+            public const int kmLabel = 2131296282;
+            public const int ll_trackData = 2131296298;
+            public const int login_backgroundImage = 2131296274;
+            public const int login_btn = 2131296275;
+            public const int manualStartDate = 2131296280;
+            public const int manualStartTime = 2131296281;
+            public const int map = 2131296265;
+            public const int menuitemSync = 2131296327;
+            public const int mhoursInput = 2131296285;
+            public const int mkmInput = 2131296283;
+            public const int mminutesInput = 2131296286;
+            public const int new_challenge_description = 2131296262;
+            public const int new_challenge_startDateOutput = 2131296263;
+            public const int new_challenge_startTimeOutput = 2131296264;
+            public const int new_challenge_title = 2131296261;
+            public const int other_button = 2131296311;
+            public const int participationDate = 2131296279;
+            public const int profile_button = 2131296317;
+            public const int profile_screen_background_image = 2131296288;
+            public const int profile_update_activities = 2131296328;
+            public const int refresh_challengelist = 2131296324;
+            public const int register_btn = 2131296276;
+            public const int row_text_details = 2131296321;
+            public const int row_text_image = 2131296319;
+            public const int row_text_name = 2131296320;
+            public const int run_button = 2131296308;
+            public const int spinner1 = 2131296312;
+            public const int sportIcon = 2131296277;
+            public const int submitButton = 2131296287;
+            public const int swim_button = 2131296309;
+            public const int time = 2131296284;
+            public const int titel = 2131296266;
+            public const int total_km = 2131296292;
+            public const int tracking_backgroundImage = 2131296297;
+            public const int tracking_challenge_country = 2131296303;
+            public const int tracking_challenge_place = 2131296302;
+            public const int tracking_distance = 2131296305;
+            public const int tracking_duration = 2131296304;
+            public const int tracking_start_stop_btn = 2131296306;
+            public const int tracking_type_chooser = 2131296314;
+            public const int TrackingTypeChooserLabel = 2131296313;
+            public const int trackingTypeChooserLayout = 2131296307;
+            public const int trackingWeb = 2131296318;
+            public const int user_duration = 2131296293;
+            public const int user_image = 2131296289;
+            public const int user_name = 2131296291;
+            public const int userImage = 2131296268;
+            public const int userKilometer = 2131296269;
+            public const int webView = 2131296322;
+            public const int winter_activity_button = 2131296316;
+
+            static Id()
+            {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+
+            private Id()
+            {
+            }
+        }
+
+        public partial class Layout
+        {
+            public const int ChallengeListLayout = 2130968576;
+            public const int ChallengeListRow = 2130968577;
+            public const int CreateChallengeLayout = 2130968578;
+            public const int Godfather = 2130968579;
+            public const int Login = 2130968580;
+            public const int ManualTrackingLayout = 2130968581;
+            public const int Profile = 2130968582;
+            public const int SpinnerListItem = 2130968583;
+            public const int TrackingLayout = 2130968584;
+            public const int TrackingSelection = 2130968585;
+            public const int userActivity = 2130968586;
+            public const int web = 2130968587;
+
+            static Layout()
+            {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+
+            private Layout()
+            {
+            }
+        }
+
+        public partial class Menu
+        {
+            public const int ChallengeList = 2131230720;
+            public const int CreateChallenge = 2131230721;
+            public const int LogOnSyncMenu = 2131230722;
+            public const int ProfileActivity = 2131230723;
+
+            static Menu()
+            {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+
+            private Menu()
+            {
+            }
+        }
+
+        public partial class Mipmap
+        {
+            public const int belsaza_notification_icon = 2130903040;
+
+            static Mipmap()
+            {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+
+            private Mipmap()
+            {
+            }
+        }
+
+        public partial class String
+        {
+            public const int app_name = 2131099648;
+            public const int askStopTrackingQuestion = 2131099651;
+            public const int ChallengeOutOfTimeRangeMessage = 2131099654;
+            public const int gps_missing = 2131099655;
+            public const int locationNotSynchronizedMessage = 2131099652;
+            public const int settingsDialog_text = 2131099653;
+            public const int startTracking = 2131099649;
+            public const int stillActiveWarning = 2131099656;
+            public const int stopTracking = 2131099650;
+            public const int syncButton_manual_longpress_message = 2131099657;
+
+            static String()
+            {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+
+            private String()
+            {
+            }
+        }
+
+        public partial class Style
+        {
+            public const int Theme_obnoria = 2131165186;
+            public const int Theme_Splash = 2131165184;
+            public const int Theme_win_youth = 2131165185;
+
+            static Style()
+            {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+
+            private Style()
+            {
+            }
+        }
+
         public partial class Styleable
         {
+            public static int[] ActionBar;
+            public static int[] ActionBarLayout;
+            public static int[] ActionMenuItemView;
+            public static int[] ActionMenuView;
+            public static int[] ActionMode;
+            public static int[] ActivityChooserView;
+            public static int[] AlertDialog;
+            public static int[] AnimatedStateListDrawableCompat;
+            public static int[] AnimatedStateListDrawableItem;
+            public static int[] AnimatedStateListDrawableTransition;
+            public static int[] AppBarLayout;
+            public static int[] AppBarLayoutStates;
+            public static int[] AppBarLayout_Layout;
+            public static int[] AppCompatImageView;
+            public static int[] AppCompatSeekBar;
+            public static int[] AppCompatTextHelper;
+            public static int[] AppCompatTextView;
+            public static int[] AppCompatTheme;
+            public static int[] BottomAppBar;
+            public static int[] BottomNavigationView;
+            public static int[] BottomSheetBehavior_Layout;
+            public static int[] ButtonBarLayout;
+            public static int[] CardView;
+            public static int[] Chip;
+            public static int[] ChipGroup;
+            public static int[] CollapsingToolbarLayout;
+            public static int[] CollapsingToolbarLayout_Layout;
+            public static int[] ColorStateListItem;
+            public static int[] CompoundButton;
+            public static int[] CoordinatorLayout;
+            public static int[] CoordinatorLayout_Layout;
+            public static int[] DesignTheme;
+            public static int[] DrawerArrowToggle;
+            public static int[] FloatingActionButton;
+            public static int[] FloatingActionButton_Behavior_Layout;
+            public static int[] FlowLayout;
+            public static int[] FontFamily;
+            public static int[] FontFamilyFont;
+            public static int[] ForegroundLinearLayout;
+            public static int[] GradientColor;
+            public static int[] GradientColorItem;
+            public static int[] LinearLayoutCompat;
+            public static int[] LinearLayoutCompat_Layout;
+            public static int[] ListPopupWindow;
+            public static int[] LoadingImageView;
+            public static int[] MapAttrs;
+            public static int[] MaterialButton;
+            public static int[] MaterialCardView;
+            public static int[] MaterialComponentsTheme;
+            public static int[] MediaRouteButton;
+            public static int[] MenuGroup;
+            public static int[] MenuItem;
+            public static int[] MenuView;
+            public static int[] NavigationView;
+            public static int[] PopupWindow;
+            public static int[] PopupWindowBackgroundState;
+            public static int[] RecycleListView;
+            public static int[] RecyclerView;
+            public static int[] ScrimInsetsFrameLayout;
+            public static int[] ScrollingViewBehavior_Layout;
+            public static int[] SearchView;
+            public static int[] SignInButton;
+            public static int[] Snackbar;
+            public static int[] SnackbarLayout;
+            public static int[] Spinner;
+            public static int[] StateListDrawable;
+            public static int[] StateListDrawableItem;
+            public static int[] SwitchCompat;
+            public static int[] TabItem;
+            public static int[] TabLayout;
+            public static int[] TextAppearance;
+            public static int[] TextInputLayout;
+            public static int[] ThemeEnforcement;
+            public static int[] Toolbar;
+            public static int[] View;
+            public static int[] ViewBackgroundHelper;
+            public static int[] ViewStubCompat;
+
             static Styleable()
             {
                 ActionBar = new int[] { 2130903090, 2130903091, 2130903092, 2130903196, 2130903197, 2130903198, 2130903199, 2130903200, 2130903201, 2130903215, 2130903220, 2130903221, 2130903232, 2130903275, 2130903280, 2130903285, 2130903286, 2130903288, 2130903300, 2130903310, 2130903350, 2130903376, 2130903393, 2130903397, 2130903398, 2130903445, 2130903448, 2130903517, 2130903527 };

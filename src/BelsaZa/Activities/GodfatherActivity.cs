@@ -19,7 +19,7 @@ using RenriTec.Controllers;
 using RenriTec.Enums;
 using RenriTec.Model;
 using RenriTec.ServerInterface;
-using ModelToGuiMappingHelper = BelsaZa.Library.ModelToGuiMappingHelper;
+using ModelToGuiMappingHelper = BelsaZa.ModelToGuiMappingHelper;
 
 namespace BelsaZa.Activities
 {

@@ -236,7 +236,7 @@ public class ManualTrackingActivity : ApplicationActivity, IBackgroundImageActiv
 	{
 		IDeviceInformation deviceInformation = new DeviceInformationAndroid (this);
 
-		ChallengeAttemptRESTStore challengeAttemptRESTStore = new ChallengeAttemptRESTStore ("https://tracking.example/api", deviceInformation);
+		ChallengeAttemptRESTStore challengeAttemptRESTStore = new ChallengeAttemptRESTStore (RenriTec.StaticConfiguration.ServerAddress("https://tracking.example/api"), deviceInformation);
 
 		challengeAttemptRESTStore.OnNetworkingError += new System.Action<Exception>(ex => guiHelper.NetworkingErrorHandler (ex));
 

@@ -36,7 +36,7 @@ namespace BelsaZa.Activities
         TextView _trackingTypeChooserLabel;
         Spinner _selectActivity;
 
-        Library.RawLocationStore _rawLocationStore;
+        RawLocationStore _rawLocationStore;
         ActivityRESTStore _activityRETStore;
         BelsaZa.Adapters.ChooseActivityAdapter _chooseActivityAdapter;
         IList<RenriTec.Model.Activity> _activities;
@@ -49,7 +49,7 @@ namespace BelsaZa.Activities
             base.OnCreate(savedInstanceState);
             _guiHelper = new GuiHelper(this);
             _authController = new AuthenticationControllerFactory().CreateAuthenticationController(this);
-            this._rawLocationStore = new Library.RawLocationStore(this);
+            this._rawLocationStore = new RawLocationStore(this);
 
             // Without a signed-in user, no store, layout or listeners are set up, and the sign-in
             // view is shown instead. Later lifecycle methods must therefore cope with an empty

@@ -27,7 +27,7 @@ namespace BelsaZa.Activities
 			// it to an external browser.
 			webview.SetWebViewClient (new WebViewClient());
 			webview.Settings.JavaScriptEnabled = true;
-            webview.LoadUrl ("https://tracking.example", additionalHeaders);
+            webview.LoadUrl (RenriTec.StaticConfiguration.ServerAddress("https://tracking.example"), additionalHeaders);
 		}
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 using Android.App;
+using Activity = Android.App.Activity;
 using Android.Gms.Maps;
 using Android.Gms.Maps.Model;
 using Android.Runtime;

@@ -48,7 +48,7 @@ namespace RenriTec.Controllers
 
             //	initilaize Controller specific objects
             controller.challengeAttemptDBStore = new ChallengeAttemptDBStore(dbPath);
-            controller.challengeAttemptRESTStore = new ChallengeAttemptRESTStore("https://tracking.example/api", deviceInformationManager);
+            controller.challengeAttemptRESTStore = new ChallengeAttemptRESTStore(StaticConfiguration.ServerAddress("https://tracking.example/api"), deviceInformationManager);
             // A new TrackingService is made per controller, so each factory call gives independent
             // tracking state.
             controller.TrackingService = new TrackingService(geolocationStore, activityRecordStore, activityRecordWebService, connectivityManager);

@@ -49,7 +49,7 @@ namespace RenriTec.ImageLoading
         {
             if (specialUrls.TryGetValue(inputImageURL, out string correctedUrl))
             {
-                return correctedUrl;
+                return StaticConfiguration.ServerAddress(correctedUrl);
             }
             return inputImageURL;
         }

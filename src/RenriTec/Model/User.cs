@@ -114,7 +114,7 @@ namespace RenriTec.Model
                 // image.
                 if (countryCode != null)
                 {
-                    return $"https://flags-cdn.example/country_flags/{countryCode}.gif";
+                    return StaticConfiguration.ServerAddress($"https://flags-cdn.example/country_flags/{countryCode}.gif");
                 }
                 return null;
             }

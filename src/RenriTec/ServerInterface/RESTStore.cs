@@ -72,7 +72,7 @@ namespace RenriTec.ServerInterface
 		/// <summary>
 		/// Uses the default base url with API version v2.
 		/// </summary>
-		public RESTStore () : this("https://tracking.example/api"){
+		public RESTStore () : this(StaticConfiguration.ServerAddress("https://tracking.example/api")){
 		}
 
 

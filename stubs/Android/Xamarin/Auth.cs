@@ -104,6 +104,9 @@ namespace Xamarin.Auth
             return values;
         }
 
+        /// <summary>The intent of the sign-in screen (AuthenticatorActivity) that runs this authenticator's browser flow.</summary>
+        public Android.Content.Intent GetUI(Android.Content.Context context) => AuthenticatorActivity.For(context, this);
+
         /// <summary>The sign-in screen calls these when the browser flow ends.</summary>
         internal void OnSucceeded(Account account) => Completed?.Invoke(this, new AuthenticatorCompletedEventArgs(account));
         internal void OnError(Exception exception) => Error?.Invoke(this, new AuthenticatorErrorEventArgs(exception));

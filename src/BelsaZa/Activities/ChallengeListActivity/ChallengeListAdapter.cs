@@ -4,6 +4,7 @@ using RenriTec.Model;
 using Android.OS;
 using Java.Lang;
 using Android.App;
+using Activity = Android.App.Activity;
 using System;
 using Android.Graphics;
 using File = System.IO.File;

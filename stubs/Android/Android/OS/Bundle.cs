@@ -1,0 +1,15 @@
+// Stand-in for Android.OS: Bundle, the key/value store of intents and saved state.
+using System.Collections.Generic;
+
+namespace Android.OS
+{
+    public class Bundle : Java.Lang.Object
+    {
+        internal readonly Dictionary<string, object> Values = new Dictionary<string, object>();
+        public Bundle() { }
+        public Bundle(Bundle other) { if (other != null) foreach (var kv in other.Values) Values[kv.Key] = kv.Value; }
+        public void PutString(string key, string value) => Values[key] = value;
+        public string GetString(string key) => Values.TryGetValue(key, out var v) ? v as string : null;
+        public bool ContainsKey(string key) => Values.ContainsKey(key);
+    }
+}
