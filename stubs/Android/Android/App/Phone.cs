@@ -35,6 +35,7 @@ namespace Android.App
         static readonly ConcurrentQueue<Action> queue = new ConcurrentQueue<Action>();
         static readonly SemaphoreSlim posted = new SemaphoreSlim(0);
         static readonly HttpRequests http = new HttpRequests();
+        static readonly MainThreadContext context = new MainThreadContext();
         static Thread mainThread;
         static int startId, pendingAsync;
         static XDocument manifest;
@@ -50,7 +51,6 @@ namespace Android.App
         public static void Start(Assembly app, string dataFolder = null)
         {
             mainThread = Thread.CurrentThread;
-            SynchronizationContext.SetSynchronizationContext(new MainThreadContext());
             if (dataFolder != null) Android.DataFolder.Path = dataFolder;
             Directory.CreateDirectory(Android.DataFolder.Path);
             ResourceTable.Load(app);
@@ -67,22 +67,32 @@ namespace Android.App
         }
 
         /// <summary>Runs the main-thread queue until the app is idle: nothing queued, no async handler of the
-        /// main thread and no HTTP request pending, for a short while (at most timeoutMs in all).</summary>
+        /// main thread and no HTTP request pending, for a short while (at most timeoutMs in all). While it
+        /// runs, the caller's thread is the main thread, with its SynchronizationContext.</summary>
         public static void Run(int timeoutMs = 30000)
         {
-            var clock = Stopwatch.StartNew();
-            var quiet = Stopwatch.StartNew();
-            while (clock.ElapsedMilliseconds < timeoutMs)
+            var previous = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(context);
+            try
             {
-                if (queue.TryDequeue(out var action))
+                var clock = Stopwatch.StartNew();
+                var quiet = Stopwatch.StartNew();
+                while (clock.ElapsedMilliseconds < timeoutMs)
                 {
-                    action();
-                    quiet.Restart();
-                    continue;
+                    if (queue.TryDequeue(out var action))
+                    {
+                        action();
+                        quiet.Restart();
+                        continue;
+                    }
+                    if (pendingAsync > 0 || http.Pending > 0 || ThreadPool.PendingWorkItemCount > 0) quiet.Restart();
+                    else if (quiet.ElapsedMilliseconds >= 150) return;
+                    posted.Wait(10);
                 }
-                if (pendingAsync > 0 || http.Pending > 0 || ThreadPool.PendingWorkItemCount > 0) quiet.Restart();
-                else if (quiet.ElapsedMilliseconds >= 150) return;
-                posted.Wait(10);
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
             }
         }
 
@@ -157,8 +167,13 @@ namespace Android.App
         /// list rows, the menu, open dialogs, toasts since the last look, and notifications.</summary>
         public static string Screen()
         {
-            Run();
             var text = new StringBuilder();
+            Do(() => Describe(text));
+            return text.ToString();
+        }
+
+        static void Describe(StringBuilder text)
+        {
             var activity = Current;
             if (activity == null) text.AppendLine("(no screen: the app is closed)");
             else
@@ -176,7 +191,6 @@ namespace Android.App
             }
             lock (Notifications)
                 foreach (var (n, pair) in Notifications.Select((p, i) => (i, p))) text.AppendLine($"notification {n}: {pair.Value}");
-            return text.ToString();
         }
 
         static void Describe(View view, StringBuilder text, string indent)
@@ -184,7 +198,7 @@ namespace Android.App
             if (view.Visibility != ViewStates.Visible) return;
             string state = State(view);
             if (view.IdName != null || state != "")
-                text.AppendLine($"{indent}{view.IdName ?? "-"} {view.GetType().Name}{state}");
+                text.AppendLine($"{indent}{view.IdName ?? "-"} {(view is FragmentView f ? (object)f.Fragment : view).GetType().Name}{state}");
             foreach (var (row, n) in Rows(view).Select((r, i) => (r, i)))
                 text.AppendLine($"{indent}  [{n}{(view is Spinner s && s.Selected == n ? "*" : "")}] {row}");
             if (view is ViewGroup group)
