@@ -31,6 +31,8 @@ namespace BelsaZa.Activities
         protected override void OnCreate(Bundle bundle)
         {
             base.OnCreate(bundle);
+            IntelligentLogger.AddLogger(new AndroidDefaultLogger());
+            IntelligentLogger.AddLogger(new AndroidFileLogger());
             AppCenter.Start("<APP_CENTER_SECRET>",
                 typeof(Analytics), typeof(Crashes));
 
