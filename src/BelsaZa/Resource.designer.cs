@@ -64,6 +64,7 @@ namespace BelsaZa
             public const int create_challenge = 2131296325;
             public const int create_challenge_button = 2131296326;
             public const int go_button = 2131296315;
+            public const int godfather_button = 2131296329;
             public const int godfatherImage = 2131296270;
             public const int godfatherKilometer = 2131296271;
             public const int gradientImageView = 2131296256;

@@ -131,6 +131,7 @@ namespace BelsaZa.Activities
             userNameText = FindViewById<TextView>(Resource.Id.user_name);
             totalKmLabel = FindViewById<TextView>(Resource.Id.total_km);
             _userDuration = FindViewById<TextView>(Resource.Id.user_duration);
+            FindViewById<Button>(Resource.Id.godfather_button).Click += ClickedGodfatherButton;
 
             _activities = FindViewById<RecyclerView>(Resource.Id.activityList);
             _layoutManager = new LinearLayoutManager(this);
