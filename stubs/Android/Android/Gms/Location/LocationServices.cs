@@ -68,7 +68,8 @@ namespace Android.Gms.Location
                 return requests.TryGetValue(listener, out var request) && request.client.IsConnected && request.client.Connection == request.connection;
         }
 
-        public Android.Locations.Location GetLastLocation(GoogleApiClient client) => DeviceGps.LastFix;
+        /// <summary>The latest fix; none while location services are off, as on a phone.</summary>
+        public Android.Locations.Location GetLastLocation(GoogleApiClient client) => DeviceGps.Enabled ? DeviceGps.LastFix : null;
 
         public void RequestLocationUpdates(GoogleApiClient client, LocationRequest request, ILocationListener listener)
             => RequestLocationUpdates(client, request, listener, null);
