@@ -8,6 +8,7 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Web;
 using BelsaZa.Server;
+using Microsoft.Extensions.DependencyInjection;
 using RenriTec;
 using RenriTec.Controllers;
 using Xamarin.Auth;
@@ -22,6 +23,9 @@ namespace BelsaZa.Tests
     {
         public static string BaseUrl { get; private set; }
 
+        /// <summary>The server's data (its seed: app version, activities), for tests that change what it answers.</summary>
+        public static ServerData Data { get; private set; }
+
         [ModuleInitializer]
         internal static void Start()
         {
@@ -30,6 +34,7 @@ namespace BelsaZa.Tests
             var server = ServerProgram.Create("http://127.0.0.1:0", StaticConfiguration.JWT_SECRET);
             server.StartAsync().GetAwaiter().GetResult();
             BaseUrl = server.Urls.First();
+            Data = server.Services.GetRequiredService<ServerData>();
             Environment.SetEnvironmentVariable("BELSAZA_SERVER", BaseUrl);
         }
 

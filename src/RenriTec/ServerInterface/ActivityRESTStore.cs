@@ -33,8 +33,8 @@ namespace RenriTec.ServerInterface
             request.Initialize();
             var response = await ExecuteTaskAsync(request);
             result.Status = response.ResponseStatus;
-            // Completed also covers HTTP error codes, so a 4xx body would still be parsed as a
-            // list.
+            // Completed also covers HTTP error codes other than 401 and 403, so such a body would
+            // still be parsed as a list.
             if (response.ResponseStatus != ResponseStatus.Completed) return result;
             // Uses default Newtonsoft settings, not the UTC settings of Deserializer.
             result.Items = JsonConvert.DeserializeObject<IList<Activity>>(response.Content);

@@ -120,6 +120,8 @@ namespace RenriTec.ServerInterface
             try
             {
                 result = await RestClient.ExecuteTaskAsync(request);
+                // A 401 or 403 answer is handed on as NotAuthenticatedException, as the callback overloads do.
+                if (!HandleAuthenticationErrors(result, null, null)) result.ResponseStatus = ResponseStatus.Error;
             }
             catch (NotAuthenticatedException e)
             {
