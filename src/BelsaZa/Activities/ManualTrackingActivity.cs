@@ -281,7 +281,7 @@ public class ManualTrackingActivity : ApplicationActivity, IBackgroundImageActiv
 	private void PopActivity(object sender, ElapsedEventArgs e)
 	{
 		popActivityTimer.Stop ();
-		StartActivity (typeof(TrackingSelectionActivity));
+		StartActivity (new Intent (this, typeof(TrackingSelectionActivity)).AddFlags (ActivityFlags.ClearTop));
 	}
 
 	public ImageView GetBackgroundImageView() {

@@ -416,6 +416,7 @@ namespace BelsaZa.Activities
             // Each new sport resets to manual tracking, because the switch may now be hidden for
             // an activity that cannot be tracked.
             _trackingTypeChooser.Checked = false;
+            SessionHelper.Instance.CurrentTrackingType = TrackingType.Manual;
             HighlightButtonFromSession();
         }
 
