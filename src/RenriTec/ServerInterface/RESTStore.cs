@@ -279,7 +279,7 @@ namespace RenriTec.ServerInterface
 				IntelligentLogger.LogDebug("HandleHttpErrors: No error, has code {0}, continue...", response.StatusCode);
 				return true;
 			case HttpStatusCode.NotAcceptable:
-				IntelligentLogger.LogError ("HandleHttpErrors: Has error {0}. RequestUrl:{1}", response.StatusCode, handle.WebRequest.RequestUri);
+				IntelligentLogger.LogError ("HandleHttpErrors: Has error {0}. RequestUrl:{1}", response.StatusCode, response.ResponseUri);
 				// A 406 body is expected to carry a list of messages; they are joined into a
 				// single exception text such as "a, b".
 				var deserializer = new Deserializer();
@@ -289,7 +289,7 @@ namespace RenriTec.ServerInterface
 				RaiseErrorEvent (handlerException, handle, errorCallback);
 				return false;
 			default:
-				IntelligentLogger.LogError ("HandleHttpErrors: Has error {0}. RequestUrl:{1}", response.StatusCode, handle.WebRequest.RequestUri);
+				IntelligentLogger.LogError ("HandleHttpErrors: Has error {0}. RequestUrl:{1}", response.StatusCode, response.ResponseUri);
 				var networkingException = new NetworkingException (response.StatusCode);
 				RaiseErrorEvent (networkingException, handle, errorCallback);
 				return false;

@@ -15,19 +15,15 @@ namespace Android.Gms.Location
         void OnLocationChanged(Android.Locations.Location location);
     }
 
+    /// <summary>The stand-in hands on every fix the phone gets, so the request's rates are not used.</summary>
     public class LocationRequest : Java.Lang.Object
     {
         public const int PriorityHighAccuracy = 100;
 
-        internal long Interval { get; private set; }
-        internal long FastestInterval { get; private set; }
-        internal float SmallestDisplacement { get; private set; }
-        internal int Priority { get; private set; }
-
-        public LocationRequest SetInterval(long millis) { Interval = millis; return this; }
-        public LocationRequest SetFastestInterval(long millis) { FastestInterval = millis; return this; }
-        public LocationRequest SetSmallestDisplacement(float meters) { SmallestDisplacement = meters; return this; }
-        public LocationRequest SetPriority(int priority) { Priority = priority; return this; }
+        public LocationRequest SetInterval(long millis) => this;
+        public LocationRequest SetFastestInterval(long millis) => this;
+        public LocationRequest SetSmallestDisplacement(float meters) => this;
+        public LocationRequest SetPriority(int priority) => this;
     }
 
     public interface IFusedLocationProviderApi

@@ -19,7 +19,7 @@ namespace Android.Gms.Maps
         /// <summary>The stand-in map is ready as soon as the fragment exists.</summary>
         public void GetMapAsync(IOnMapReadyCallback callback) => callback.OnMapReady(map);
 
-        public override string ToString() => "map: " + map;
+        public override string ToString() => map.ToString();
     }
 
     public class UiSettings : Java.Lang.Object
@@ -83,25 +83,23 @@ namespace Android.Gms.Maps.Model
 
     public class BitmapDescriptor : Java.Lang.Object
     {
-        internal BitmapDescriptor(float hue) { Hue = hue; }
-        internal float Hue { get; }
+        internal BitmapDescriptor() { }
     }
 
     public static class BitmapDescriptorFactory
     {
         public const float HueRed = 0f;
-        public static BitmapDescriptor DefaultMarker(float hue) => new BitmapDescriptor(hue);
+        public static BitmapDescriptor DefaultMarker(float hue) => new BitmapDescriptor();
     }
 
     public class MarkerOptions : Java.Lang.Object
     {
         public LatLng Position { get; private set; }
         internal string Title { get; private set; }
-        internal BitmapDescriptor Icon { get; private set; }
 
         public MarkerOptions SetPosition(LatLng position) { Position = position; return this; }
         public MarkerOptions SetTitle(string title) { Title = title; return this; }
-        public MarkerOptions SetIcon(BitmapDescriptor icon) { Icon = icon; return this; }
+        public MarkerOptions SetIcon(BitmapDescriptor icon) => this;
     }
 
     public class Marker : Java.Lang.Object

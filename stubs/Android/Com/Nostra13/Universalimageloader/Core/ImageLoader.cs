@@ -94,7 +94,7 @@ namespace Com.Nostra13.Universalimageloader.Core
                 }
                 catch (Exception ex)
                 {
-                    Console.Error.WriteLine("ImageLoader: loading " + uri + " failed: " + ex.Message);
+                    Android.Util.Log.Error("ImageLoader", "loading " + uri + " failed: " + ex.Message);
                     return;
                 }
                 finally
