@@ -27,7 +27,6 @@ namespace Android.App
 
         public virtual Intent Intent { get; set; }
         public string Title { get; set; }
-        public bool IsFinishing => Finishing;
         public LayoutInflater LayoutInflater => LayoutInflater.From(this);
         public MenuInflater MenuInflater => new MenuInflater();
 

@@ -7,9 +7,6 @@ namespace Android.OS
     {
         internal readonly Dictionary<string, object> Values = new Dictionary<string, object>();
         public Bundle() { }
-        public Bundle(Bundle other) { if (other != null) foreach (var kv in other.Values) Values[kv.Key] = kv.Value; }
-        public void PutString(string key, string value) => Values[key] = value;
         public string GetString(string key) => Values.TryGetValue(key, out var v) ? v as string : null;
-        public bool ContainsKey(string key) => Values.ContainsKey(key);
     }
 }
