@@ -17,11 +17,9 @@ namespace Xamarin.Auth
         [JsonConstructor]
         public Account(string username, IDictionary<string, string> properties)
         {
-            Username = username;
             Properties = new Dictionary<string, string>(properties ?? new Dictionary<string, string>());
         }
 
-        public string Username { get; set; }
         public Dictionary<string, string> Properties { get; }
     }
 
@@ -34,14 +32,9 @@ namespace Xamarin.Auth
 
     public class AuthenticatorErrorEventArgs : EventArgs
     {
-        public AuthenticatorErrorEventArgs(Exception exception)
-        {
-            Exception = exception;
-            Message = exception.Message;
-        }
+        public AuthenticatorErrorEventArgs(Exception exception) => Message = exception.Message;
 
         public string Message { get; }
-        public Exception Exception { get; }
     }
 
     public class OAuth2Authenticator

@@ -52,7 +52,6 @@ namespace Xamarin.Essentials
 
     public enum DevicePlatform
     {
-        Unknown,
         Android,
         iOS
     }

@@ -9,9 +9,9 @@ using Android.Views;
 
 namespace Android.App
 {
-    public class Activity : ContextWrapper
+    public class Activity : Context
     {
-        internal enum LifeState { Created, Started, Resumed, Stopped, Destroyed }
+        internal enum LifeState { Created, Started, Resumed, Stopped }
 
         internal LifeState State;
         internal bool Finishing;
@@ -25,7 +25,7 @@ namespace Android.App
         internal View Focused;
         readonly Dictionary<int, Dialog> managedDialogs = new Dictionary<int, Dialog>();
 
-        public virtual Intent Intent { get; set; }
+        public Intent Intent { get; set; }
         public string Title { get; set; }
         public LayoutInflater LayoutInflater => LayoutInflater.From(this);
         public MenuInflater MenuInflater => new MenuInflater();
@@ -34,7 +34,6 @@ namespace Android.App
         protected virtual void OnStart() { }
         protected virtual void OnRestart() { }
         protected virtual void OnResume() { }
-        protected virtual void OnPause() { }
         protected virtual void OnStop() { }
         protected virtual void OnDestroy() { }
         protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data) { }
@@ -47,7 +46,6 @@ namespace Android.App
         internal void Start() => OnStart();
         internal void Restart() => OnRestart();
         internal void Resume() => OnResume();
-        internal void Pause() => OnPause();
         internal void Stop() => OnStop();
         internal void Destroy() => OnDestroy();
         internal void ActivityResult(int requestCode, Result resultCode, Intent data) => OnActivityResult(requestCode, resultCode, data);
@@ -96,7 +94,6 @@ namespace Android.App
     /// <summary>Named by a `using static` line only.</summary>
     public class ActivityManager : Java.Lang.Object
     {
-        ActivityManager() { }
     }
 
     [AttributeUsage(AttributeTargets.Class)]

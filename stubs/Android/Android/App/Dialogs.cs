@@ -42,7 +42,7 @@ namespace Android.App
         {
             int which = button == "positive" ? 0 : button == "negative" ? 1 : -1;
             if (which < 0 || ButtonTexts[which] == null) return false;
-            Buttons[which]?.Invoke(this, new DialogClickEventArgs(which == 0 ? -1 : -2));
+            Buttons[which]?.Invoke(this, new DialogClickEventArgs());
             Dismiss();
             return true;
         }

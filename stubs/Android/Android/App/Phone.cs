@@ -25,7 +25,7 @@ namespace Android.App
     public static class Phone
     {
         internal static readonly XNamespace AndroidXml = "http://schemas.android.com/apk/res/android";
-        internal static readonly Context Application = new ContextWrapper();
+        internal static readonly Context Application = new Context();
         internal static readonly List<Dialog> Dialogs = new List<Dialog>();
         internal static readonly SortedDictionary<int, Notification> Notifications = new SortedDictionary<int, Notification>();
         static readonly List<Activity> stack = new List<Activity>();
@@ -312,11 +312,7 @@ namespace Android.App
             if (existing != null && clearTop)
                 foreach (var above in stack.Skip(stack.IndexOf(existing) + (reuse ? 1 : 0))) above.Finishing = true;
             if (top != null && top.GetType().GetCustomAttribute<ActivityAttribute>()?.NoHistory == true) top.Finishing = true;
-            if (top != null && top.State == Activity.LifeState.Resumed)
-            {
-                top.State = Activity.LifeState.Started;
-                top.Pause();
-            }
+            if (top != null && top.State == Activity.LifeState.Resumed) top.State = Activity.LifeState.Started;
             if (!reuse)
             {
                 var activity = (Activity)Activator.CreateInstance(intent.Type);
@@ -338,11 +334,7 @@ namespace Android.App
         internal static void Settle()
         {
             var finishing = stack.Where(a => a.Finishing).ToList();
-            foreach (var a in finishing.Where(a => a.State == Activity.LifeState.Resumed))
-            {
-                a.State = Activity.LifeState.Started;
-                a.Pause();
-            }
+            foreach (var a in finishing.Where(a => a.State == Activity.LifeState.Resumed)) a.State = Activity.LifeState.Started;
             var top = Current;
             foreach (var a in finishing.Where(a => a.ResultTo != null && a.ResultTo == top))
                 top.PendingResults.Add(() => top.ActivityResult(a.RequestCode, a.ResultCode, a.ResultData));
@@ -365,7 +357,6 @@ namespace Android.App
             {
                 stack.Remove(a);
                 lock (Dialogs) Dialogs.RemoveAll(d => d.Context == a);
-                a.State = Activity.LifeState.Destroyed;
                 a.Destroy();
             }
         }
@@ -381,7 +372,7 @@ namespace Android.App
             var service = Service(intent.Type);
             service.Binder ??= service.OnBind(intent);
             connections[connection] = service;
-            connection.OnServiceConnected(new ComponentName(intent.Type), service.Binder);
+            connection.OnServiceConnected(new ComponentName(), service.Binder);
         }
 
         internal static void UnbindService(IServiceConnection connection)
@@ -402,11 +393,7 @@ namespace Android.App
 
         static Service Service(Type type)
         {
-            if (!services.TryGetValue(type, out var service))
-            {
-                services[type] = service = (Service)Activator.CreateInstance(type);
-                service.OnCreate();
-            }
+            if (!services.TryGetValue(type, out var service)) services[type] = service = (Service)Activator.CreateInstance(type);
             service.StopRequested = false;
             return service;
         }
@@ -438,11 +425,5 @@ namespace Android.App
                 else if (e.EventName == "RequestStop") Interlocked.Decrement(ref pending);
             }
         }
-    }
-
-    /// <summary>The main-thread queue, for the stand-in's own callbacks (location fixes, loaded images).</summary>
-    internal static class MainThread
-    {
-        internal static void Post(Action action) => Phone.Post(action);
     }
 }

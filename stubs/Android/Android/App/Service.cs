@@ -6,13 +6,12 @@ using Android.OS;
 
 namespace Android.App
 {
-    public abstract class Service : ContextWrapper
+    public abstract class Service : Context
     {
         internal bool StopRequested;
         internal IBinder Binder;
         internal int ForegroundId;
 
-        public virtual void OnCreate() { }
         public virtual StartCommandResult OnStartCommand(Intent intent, StartCommandFlags flags, int startId) => StartCommandResult.Sticky;
         public abstract IBinder OnBind(Intent intent);
         public virtual void OnDestroy() { }

@@ -14,7 +14,7 @@ using Android.Views;
 
 namespace Android.Content
 {
-    public abstract class Context : Java.Lang.Object
+    public class Context : Java.Lang.Object
     {
         public const string InputMethodService = "input_method";
         public const string ConnectivityService = "connectivity";
@@ -43,13 +43,13 @@ namespace Android.Content
 
         public Drawable GetDrawable(int id) => Resources.GetDrawable(id);
 
-        public virtual void StartActivity(Intent intent) => Phone.Post(() => Phone.Launch(this, intent, -1));
+        public void StartActivity(Intent intent) => Phone.Post(() => Phone.Launch(this, intent, -1));
         public void StartActivity(Type type) => StartActivity(new Intent(this, type));
 
         public ComponentName StartService(Intent service)
         {
             Phone.Post(() => Phone.StartService(service));
-            return new ComponentName(service.Type);
+            return new ComponentName();
         }
 
         public bool BindService(Intent service, IServiceConnection conn, Bind flags)
@@ -76,10 +76,6 @@ namespace Android.Content
             if (!File.Exists(path)) File.WriteAllBytes(path, new byte[0]);
             return new SQLiteDatabase(path);
         }
-    }
-
-    public class ContextWrapper : Context
-    {
     }
 
     [Flags]
@@ -126,9 +122,6 @@ namespace Android.Content
 
     public class ComponentName : Java.Lang.Object
     {
-        internal ComponentName(Type type) { ClassName = type?.FullName; }
-        internal string ClassName { get; }
-        public override string ToString() => ClassName;
     }
 
     public interface IServiceConnection
@@ -139,7 +132,6 @@ namespace Android.Content
 
     public interface IDialogInterface
     {
-        void Dismiss();
     }
 
     public interface IDialogInterfaceOnDismissListener
@@ -149,7 +141,5 @@ namespace Android.Content
 
     public class DialogClickEventArgs : EventArgs
     {
-        internal DialogClickEventArgs(int which) { Which = which; }
-        public int Which { get; }
     }
 }

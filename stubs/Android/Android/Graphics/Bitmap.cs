@@ -1,6 +1,5 @@
-// Stand-in for Android.Graphics, a renderer: a Bitmap keeps its size and its picture's bytes, a Canvas
-// draws one bitmap onto another by handing the bytes on; colours, paints, rects and typefaces
-// (fonts read from the app's Assets) are kept as given.
+// Stand-in for Android.Graphics, a renderer: a Bitmap keeps its size, a Canvas draws nothing; colours,
+// paints and rects are taken as given, typefaces are fonts found in the app's Assets.
 using System.IO;
 using Android.Content.Res;
 
@@ -8,14 +7,12 @@ namespace Android.Graphics
 {
     public class Bitmap : Java.Lang.Object
     {
-        /// <summary>A picture of the given size; data are its encoded bytes (null for a blank one).</summary>
-        internal Bitmap(int width, int height, byte[] data) { Width = width; Height = height; Data = data; }
+        internal Bitmap(int width, int height) { Width = width; Height = height; }
 
         public int Width { get; }
         public int Height { get; }
-        internal byte[] Data { get; set; }
 
-        public static Bitmap CreateBitmap(int width, int height, Config config) => new Bitmap(width, height, null);
+        public static Bitmap CreateBitmap(int width, int height, Config config) => new Bitmap(width, height);
 
         public override string ToString() => $"bitmap {Width}x{Height}";
 
@@ -28,13 +25,11 @@ namespace Android.Graphics
 
     public class Canvas : Java.Lang.Object
     {
-        readonly Bitmap bitmap;
-
-        public Canvas(Bitmap bitmap) { this.bitmap = bitmap; }
+        public Canvas(Bitmap bitmap) { }
 
         public void DrawARGB(int a, int r, int g, int b) { }
         public void DrawRoundRect(RectF rect, float rx, float ry, Paint paint) { }
-        public void DrawBitmap(Bitmap bitmap, Rect src, Rect dst, Paint paint) => this.bitmap.Data = bitmap.Data;
+        public void DrawBitmap(Bitmap bitmap, Rect src, Rect dst, Paint paint) { }
     }
 
     public class Paint : Java.Lang.Object
@@ -63,8 +58,7 @@ namespace Android.Graphics
 
     public class Rect : Java.Lang.Object
     {
-        public Rect(int left, int top, int right, int bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
-        internal int Left, Top, Right, Bottom;
+        public Rect(int left, int top, int right, int bottom) { }
     }
 
     public class RectF : Java.Lang.Object
@@ -74,22 +68,17 @@ namespace Android.Graphics
 
     public struct Color
     {
-        public Color(int r, int g, int b) { R = (byte)r; G = (byte)g; B = (byte)b; }
-        public byte R { get; }
-        public byte G { get; }
-        public byte B { get; }
+        public Color(int r, int g, int b) { }
         public static Color White => new Color(255, 255, 255);
         public static Color Red => new Color(255, 0, 0);
-        public override string ToString() => $"#{R:x2}{G:x2}{B:x2}";
     }
 
     public class Typeface : Java.Lang.Object
     {
-        Typeface(string path) { Path = path; }
-        internal string Path { get; }
+        Typeface() { }
 
         /// <summary>Throws when the font isn't in the app's Assets, as Android does.</summary>
         public static Typeface CreateFromAsset(AssetManager mgr, string path) =>
-            File.Exists(mgr.PathOf(path)) ? new Typeface(path) : throw new FileNotFoundException("Font asset not found " + path);
+            File.Exists(mgr.PathOf(path)) ? new Typeface() : throw new FileNotFoundException("Font asset not found " + path);
     }
 }

@@ -6,9 +6,6 @@ namespace Android.Locations
 {
     public class Location : Java.Lang.Object
     {
-        public Location(string provider) { Provider = provider; }
-
-        public string Provider { get; }
         public double Latitude { get; set; }
         public double Longitude { get; set; }
         public double Altitude { get; set; }
@@ -17,8 +14,6 @@ namespace Android.Locations
         public float Bearing { get; set; }
         /// <summary>Milliseconds since the Unix epoch (UTC).</summary>
         public long Time { get; set; }
-
-        public override string ToString() => $"Location[{Provider} {Latitude:0.######},{Longitude:0.######} acc={Accuracy}]";
     }
 
     public class LocationManager : Java.Lang.Object
@@ -47,7 +42,7 @@ namespace Android.Locations
         public static void Fix(double latitude, double longitude, float accuracy = 5f)
         {
             if (!Enabled) return;
-            LastFix = new Location(LocationManager.GpsProvider)
+            LastFix = new Location
             {
                 Latitude = latitude,
                 Longitude = longitude,

@@ -6,7 +6,6 @@ namespace Android.OS
     public class Bundle : Java.Lang.Object
     {
         internal readonly Dictionary<string, object> Values = new Dictionary<string, object>();
-        public Bundle() { }
         public string GetString(string key) => Values.TryGetValue(key, out var v) ? v as string : null;
     }
 }

@@ -27,7 +27,6 @@ namespace Android.Views
         public bool Enabled { get; set; } = true;
         public Java.Lang.Object Tag { get; set; }
         public IBinder WindowToken => null;
-        internal Drawable Background;
 
         public event EventHandler Click;
         public event EventHandler<FocusChangeEventArgs> FocusChange;
@@ -35,7 +34,7 @@ namespace Android.Views
         public T FindViewById<T>(int id) where T : View => (T)All().FirstOrDefault(v => v.Id == id);
 
         public void SetBackgroundColor(Color color) { }
-        public void SetBackgroundDrawable(Drawable d) => Background = d;
+        public void SetBackgroundDrawable(Drawable d) { }
         public void SetPadding(int left, int top, int right, int bottom) { }
 
         internal virtual IEnumerable<View> All() { yield return this; }
@@ -99,8 +98,8 @@ namespace Android.Views
             return root;
         }
 
-        /// <summary>One element: names without dots are Android.Widget/Views/Webkit types, dotted names
-        /// the stand-in type of that name; unknown containers become plain ViewGroups.
+        /// <summary>One element: the stand-in type of the element's (last dotted) name; unknown containers
+        /// become plain ViewGroups.
         /// &lt;fragment class="..."&gt; creates the fragment and registers it with the activity.</summary>
         View Build(XElement e)
         {
@@ -109,7 +108,7 @@ namespace Android.Views
             View view;
             if (e.Name.LocalName == "fragment")
             {
-                var fragment = (Android.Support.V4.App.Fragment)Activator.CreateInstance(FindType((string)e.Attribute("class") ?? (string)e.Attribute(android + "name"), typeof(Android.Support.V4.App.Fragment)));
+                var fragment = (Android.Support.V4.App.Fragment)Activator.CreateInstance(FindType((string)e.Attribute("class"), typeof(Android.Support.V4.App.Fragment)));
                 fragment.Id = viewId;
                 (context as Android.Support.V4.App.FragmentActivity)?.SupportFragmentManager.Add(fragment);
                 view = new FragmentView(context, fragment);
@@ -129,14 +128,8 @@ namespace Android.Views
             return view;
         }
 
-        static Type FindType(string name, Type baseType)
-        {
-            var types = typeof(View).Assembly.GetTypes().Where(t => baseType.IsAssignableFrom(t) && !t.IsAbstract);
-            if (!name.Contains('.'))
-                return types.FirstOrDefault(t => t.Name == name && (t.Namespace == "Android.Widget" || t.Namespace == "Android.Views" || t.Namespace == "Android.Webkit"));
-            return types.FirstOrDefault(t => string.Equals(t.FullName, name, StringComparison.OrdinalIgnoreCase))
-                ?? types.FirstOrDefault(t => t.Name == name.Substring(name.LastIndexOf('.') + 1));
-        }
+        static Type FindType(string name, Type baseType) => typeof(View).Assembly.GetTypes()
+            .FirstOrDefault(t => baseType.IsAssignableFrom(t) && !t.IsAbstract && t.Name == name.Substring(name.LastIndexOf('.') + 1));
     }
 
     /// <summary>Where a layout's &lt;fragment&gt; stands in the view tree.</summary>

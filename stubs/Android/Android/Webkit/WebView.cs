@@ -1,5 +1,5 @@
 // Stand-in for Android.Webkit: a WebView is a plain stand-in of the browser engine; it keeps the URL
-// it is asked to load (and its headers), so the phone's screen can show it.
+// it is asked to load, so the phone's screen can show it.
 using System.Collections.Generic;
 using Android.Content;
 

@@ -47,7 +47,7 @@ namespace Android.Widget
         public ImageView(Context context) : base(context) { }
         /// <summary>What the view shows: a bitmap, or the name of a drawable resource.</summary>
         internal object Image;
-        public int ImageAlpha { get; set; } = 255;
+        public int ImageAlpha { get; set; }
         public void SetImageBitmap(Bitmap bm) => Image = bm;
         public void SetImageResource(int resId) => Image = Android.Content.Res.ResourceTable.ShortName(resId);
         public void SetImageDrawable(Drawable drawable) => Image = drawable;

@@ -8,19 +8,13 @@ namespace Android.Content.PM
 
         public PackageInfo GetPackageInfo(string packageName, int flags)
         {
-            var manifest = Android.App.Phone.Manifest.Root;
-            return new PackageInfo
-            {
-                PackageName = manifest.Attribute("package")?.Value,
-                VersionName = manifest.Attribute(Android.App.Phone.AndroidXml + "versionName")?.Value
-            };
+            return new PackageInfo { VersionName = Android.App.Phone.Manifest.Root.Attribute(Android.App.Phone.AndroidXml + "versionName")?.Value };
         }
     }
 
     public class PackageInfo : Java.Lang.Object
     {
         internal PackageInfo() { }
-        public string PackageName { get; internal set; }
         public string VersionName { get; internal set; }
     }
 
@@ -31,7 +25,6 @@ namespace Android.Content.PM
 
     public enum LaunchMode
     {
-        Multiple = 0,
         SingleTop = 1,
         SingleTask = 2,
         SingleInstance = 3

@@ -51,7 +51,7 @@ namespace Android.Gms.Location
             {
                 lock (requests)
                     foreach (var listener in requests.Keys)
-                        MainThread.Post(() =>
+                        Phone.Post(() =>
                         {
                             if (Active(listener)) listener.OnLocationChanged(fix);
                         });

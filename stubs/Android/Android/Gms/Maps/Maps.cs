@@ -49,7 +49,7 @@ namespace Android.Gms.Maps
 
         internal GoogleMap() { }
 
-        public int MapType { get; set; } = MapTypeNormal;
+        public int MapType { get; set; }
         public UiSettings UiSettings { get; } = new UiSettings();
         public bool MyLocationEnabled { get; set; }
 

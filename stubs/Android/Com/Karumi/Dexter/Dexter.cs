@@ -1,7 +1,6 @@
 // Stand-in for Dexter (Com.Karumi.Dexter), the runtime-permission helper: the stand-in phone grants
-// every permission asked for, so Check reports them all granted to the listener.
+// every permission asked for, so Check reports to the listener at once, with no rationale to show.
 using System.Collections.Generic;
-using System.Linq;
 using Android.App;
 using Com.Karumi.Dexter.Listener;
 using Com.Karumi.Dexter.Listener.Multi;
@@ -16,27 +15,23 @@ namespace Com.Karumi.Dexter
 
     public class MultiplePermissionsReport : Java.Lang.Object
     {
-        internal MultiplePermissionsReport(IEnumerable<string> granted) { GrantedPermissions = granted.ToList(); }
-        internal List<string> GrantedPermissions { get; }
-        public override string ToString() => "granted: " + string.Join(", ", GrantedPermissions);
     }
 
     /// <summary>The request builder: Dexter.WithActivity(a).WithPermissions(...).WithListener(l)...Check().</summary>
     public class Dexter : Java.Lang.Object
     {
-        string[] permissions = new string[0];
         IMultiplePermissionsListener listener;
 
         Dexter() { }
 
         public static Dexter WithActivity(Activity activity) => new Dexter();
 
-        public Dexter WithPermissions(params string[] permissions) { this.permissions = permissions; return this; }
+        public Dexter WithPermissions(params string[] permissions) => this;
         public Dexter WithListener(IMultiplePermissionsListener listener) { this.listener = listener; return this; }
         public Dexter WithErrorListener(IPermissionRequestErrorListener errorListener) => this;
         public Dexter OnSameThread() => this;
 
-        public void Check() => listener?.OnPermissionsChecked(new MultiplePermissionsReport(permissions));
+        public void Check() => listener?.OnPermissionsChecked(new MultiplePermissionsReport());
     }
 }
 

@@ -102,7 +102,7 @@ namespace Com.Nostra13.Universalimageloader.Core
                     loaders.Release();
                 }
                 if (options.CacheInMemory) lock (memoryCache) memoryCache[uri] = bitmap;
-                Android.App.MainThread.Post(() =>
+                Android.App.Phone.Post(() =>
                 {
                     if (!requested.TryGetValue(imageView, out var latest) || latest != uri) return;
                     imageView.SetImageBitmap(bitmap);
@@ -111,36 +111,11 @@ namespace Com.Nostra13.Universalimageloader.Core
             });
         }
 
-        /// <summary>Keeps the bytes and reads the size from a PNG, GIF or JPEG header.</summary>
+        /// <summary>Reads the size from the PNG header (the server's images are PNG).</summary>
         static Bitmap Decode(byte[] data)
         {
-            int width = 0, height = 0;
-            if (data.Length > 24 && data[0] == 0x89 && data[1] == 'P')
-            {
-                width = data[16] << 24 | data[17] << 16 | data[18] << 8 | data[19];
-                height = data[20] << 24 | data[21] << 16 | data[22] << 8 | data[23];
-            }
-            else if (data.Length > 10 && data[0] == 'G' && data[1] == 'I' && data[2] == 'F')
-            {
-                width = data[6] | data[7] << 8;
-                height = data[8] | data[9] << 8;
-            }
-            else if (data.Length > 4 && data[0] == 0xFF && data[1] == 0xD8)
-            {
-                // JPEG: walk the segments to the first start-of-frame marker (C0..CF but C4, C8, CC).
-                for (int i = 2; i + 9 < data.Length && data[i] == 0xFF; i += 2 + (data[i + 2] << 8 | data[i + 3]))
-                {
-                    int marker = data[i + 1];
-                    if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
-                    {
-                        height = data[i + 5] << 8 | data[i + 6];
-                        width = data[i + 7] << 8 | data[i + 8];
-                        break;
-                    }
-                }
-            }
-            else throw new FormatException("not an image");
-            return new Bitmap(width, height, data);
+            if (data.Length <= 24 || data[0] != 0x89 || data[1] != 'P') throw new FormatException("not a PNG image");
+            return new Bitmap(data[16] << 24 | data[17] << 16 | data[18] << 8 | data[19], data[20] << 24 | data[21] << 16 | data[22] << 8 | data[23]);
         }
     }
 }
