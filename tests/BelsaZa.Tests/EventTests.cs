@@ -26,32 +26,23 @@ namespace BelsaZa.Tests
             return auth;
         }
 
-        /// <summary>Runs a store call and waits for its callback.</summary>
-        static T Answer<T>(RESTStore store, Action<Action<T>> call)
-        {
-            var answer = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
-            store.OnNetworkingError += e => answer.TrySetException(e);
-            call(result => answer.TrySetResult(result));
-            return answer.Task.WaitAsync(TimeSpan.FromSeconds(20)).Result;
-        }
-
         static List<Challenge> EventsNear(AuthenticationController auth, double latitude, double longitude)
         {
             var store = new ChallengeRESTStore();
             auth.HandleAuthenticationFor(store);
             var here = new ActivityRecord { Latitude = latitude, Longitude = longitude };
-            return Answer<IEnumerable<Challenge>>(store, done => store.LoadChallenges(done, 1, here)).ToList();
+            return TestServer.Answer<IEnumerable<Challenge>>(store, done => store.LoadChallenges(done, 1, here)).Result.ToList();
         }
 
         static void CreateEvent(AuthenticationController auth, string title, double latitude, double longitude)
         {
             var store = new ChallengeRESTStore();
             auth.HandleAuthenticationFor(store);
-            Answer<Challenge>(store, done => store.CreateChallenge(done, new Challenge
+            TestServer.Answer<Challenge>(store, done => store.CreateChallenge(done, new Challenge
             {
                 title = title, description = "Run with us", category = 1, startTime = DateTime.UtcNow.AddDays(3),
                 location = new Location { name = title, latitude = latitude, longitude = longitude }
-            }));
+            })).Wait();
         }
 
         [Fact]
@@ -65,8 +56,8 @@ namespace BelsaZa.Tests
             // Fixes of a GPS attempt left unsent in the app's database, as when the app was ended while tracking.
             var attempts = new ChallengeAttemptRESTStore(StaticConfiguration.ServerAddress("https://tracking.example/api"), new DeviceInformationAndroid(Phone.Current));
             auth.HandleAuthenticationFor(attempts);
-            var attempt = Answer<ChallengeAttempt>(attempts, done => attempts.CreateChallengeAttempt(
-                new ChallengeAttempt { ActivityId = 1, TrackingType = RenriTec.Enums.TrackingType.Automatic, ParticipatedAt = DateTime.Now }, done));
+            var attempt = TestServer.Answer<ChallengeAttempt>(attempts, done => attempts.CreateChallengeAttempt(
+                new ChallengeAttempt { ActivityId = 1, TrackingType = RenriTec.Enums.TrackingType.Automatic, ParticipatedAt = DateTime.Now }, done)).Result;
             var records = new ActivityRecordDBStore(DatabaseHelper.DbPath);
             for (int i = 0; i < 3; i++)
                 records.CreateActivityRecord(new ActivityRecord { ChallengeAttemptId = attempt.ChallengeAttemptId, ActivityId = 1, Accuracy = 5,
@@ -91,7 +82,7 @@ namespace BelsaZa.Tests
             Assert.DoesNotContain("challenge_list_menu_manual_sync", Phone.Screen());
             Assert.Equal(0, records.Count());
             var users = new UserController(DatabaseHelper.DbPath, auth);
-            Assert.Equal(22, Answer<User>(users.UserStore, done => users.LoadUserInfosByCurrentUser(done)).TotalKilometerCounter);
+            Assert.Equal(22, TestServer.Answer<User>(users.UserStore, done => users.LoadUserInfosByCurrentUser(done)).Result.TotalKilometerCounter);
 
             Phone.Pick("challengesList", 0);
             Assert.Contains("screen ManualTrackingActivity: Submit km to Durban Run", Phone.Screen());

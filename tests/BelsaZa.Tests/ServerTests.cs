@@ -29,15 +29,6 @@ namespace BelsaZa.Tests
             return (auth, await TestServer.SignInAsync(auth, oAuth, fields));
         }
 
-        /// <summary>Runs a store call and waits for its callback, or for the error it raises.</summary>
-        static Task<T> Answer<T>(RESTStore store, Action<Action<T>> call)
-        {
-            var answer = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
-            store.OnNetworkingError += e => answer.TrySetException(e);
-            call(result => answer.TrySetResult(result));
-            return answer.Task.WaitAsync(TimeSpan.FromSeconds(20));
-        }
-
         static Challenge NewChallenge(string title, double latitude, double longitude, int category, int hours) => new Challenge
         {
             title = title, description = "Run with us", category = category, startTime = DateTime.UtcNow.AddHours(hours),
@@ -125,17 +116,17 @@ namespace BelsaZa.Tests
             auth.HandleAuthenticationFor(store);
             int category = Random.Shared.Next(1000, int.MaxValue);
 
-            var berlin = await Answer<Challenge>(store, done => store.CreateChallenge(done, NewChallenge("Berlin", 52.52, 13.40, category, 1)));
-            var munich = await Answer<Challenge>(store, done => store.CreateChallenge(done, NewChallenge("Munich", 48.14, 11.58, category, 2)));
+            var berlin = await TestServer.Answer<Challenge>(store, done => store.CreateChallenge(done, NewChallenge("Berlin", 52.52, 13.40, category, 1)));
+            var munich = await TestServer.Answer<Challenge>(store, done => store.CreateChallenge(done, NewChallenge("Munich", 48.14, 11.58, category, 2)));
             Assert.True(berlin.id > 0 && munich.id > berlin.id);
             var untitled = NewChallenge(null, 0, 0, category, 1);
-            var refused = await Assert.ThrowsAsync<NotAcceptableException>(() => Answer<Challenge>(store, done => store.CreateChallenge(done, untitled)));
+            var refused = await Assert.ThrowsAsync<NotAcceptableException>(() => TestServer.Answer<Challenge>(store, done => store.CreateChallenge(done, untitled)));
             Assert.Equal("Title can't be blank", refused.Message);
 
-            var byTime = await Answer<IEnumerable<Challenge>>(store, done => store.LoadChallenges(done, category, null));
+            var byTime = await TestServer.Answer<IEnumerable<Challenge>>(store, done => store.LoadChallenges(done, category, null));
             Assert.Equal(new[] { berlin.id, munich.id }, byTime.Select(c => c.id));
             var here = new ActivityRecord { Latitude = 48.1, Longitude = 11.6 };
-            var nearest = (await Answer<IEnumerable<Challenge>>(store, done => store.LoadChallenges(done, category, here))).ToList();
+            var nearest = (await TestServer.Answer<IEnumerable<Challenge>>(store, done => store.LoadChallenges(done, category, here))).ToList();
             Assert.Equal(new[] { "Munich", "Berlin" }, nearest.Select(c => c.title));
             Assert.Equal(48.14, nearest[0].location.latitude);
             Assert.Equal(DateTimeKind.Utc, nearest[0].startTime.Kind);
@@ -147,11 +138,11 @@ namespace BelsaZa.Tests
             var (auth, _) = await SignUp();
             var challenges = new ChallengeRESTStore();
             auth.HandleAuthenticationFor(challenges);
-            var challenge = await Answer<Challenge>(challenges, done => challenges.CreateChallenge(done, NewChallenge("Lake", 48, 11, 1, 1)));
+            var challenge = await TestServer.Answer<Challenge>(challenges, done => challenges.CreateChallenge(done, NewChallenge("Lake", 48, 11, 1, 1)));
             var store = AttemptStore(auth);
 
-            var withChallenge = await Answer<ChallengeAttempt>(store, done => store.CreateChallengeAttempt(ManualAttempt(challenge.id, 1, 5000, 1800), done));
-            var without = await Answer<ChallengeAttempt>(store, done => store.CreateChallengeAttempt(ManualAttempt(null, 1, 3000, 900), done));
+            var withChallenge = await TestServer.Answer<ChallengeAttempt>(store, done => store.CreateChallengeAttempt(ManualAttempt(challenge.id, 1, 5000, 1800), done));
+            var without = await TestServer.Answer<ChallengeAttempt>(store, done => store.CreateChallengeAttempt(ManualAttempt(null, 1, 3000, 900), done));
             Assert.True(withChallenge.ChallengeAttemptId > 0 && without.ChallengeAttemptId > withChallenge.ChallengeAttemptId);
             Assert.Equal("Android", without.InputDevice);
         }
@@ -161,11 +152,11 @@ namespace BelsaZa.Tests
         {
             var (auth, _) = await SignUp();
             var attempts = AttemptStore(auth);
-            await Answer<ChallengeAttempt>(attempts, done => attempts.CreateChallengeAttempt(ManualAttempt(null, 1, 12600, 3600), done));
-            await Answer<ChallengeAttempt>(attempts, done => attempts.CreateChallengeAttempt(ManualAttempt(null, 4, 0, 2700), done));
+            await TestServer.Answer<ChallengeAttempt>(attempts, done => attempts.CreateChallengeAttempt(ManualAttempt(null, 1, 12600, 3600), done));
+            await TestServer.Answer<ChallengeAttempt>(attempts, done => attempts.CreateChallengeAttempt(ManualAttempt(null, 4, 0, 2700), done));
             var users = new UserController(db, auth);
 
-            var user = await Answer<User>(users.UserStore, done => users.LoadUserInfosByCurrentUser(done));
+            var user = await TestServer.Answer<User>(users.UserStore, done => users.LoadUserInfosByCurrentUser(done));
             Assert.Same(user, users.CurrentUser);
             Assert.Equal(("Anna", "Bell", email), (user.Prename, user.Name, user.Email));
             Assert.Equal((13.0, 13.0, 0.0), (user.TotalKilometerCounter, user.runKilometerCounter, user.cycleKilometerCounter));
@@ -173,7 +164,7 @@ namespace BelsaZa.Tests
             Assert.Equal(TestServer.BaseUrl + "/images/default_images/avatar/default.jpg",
                 RenriTec.ImageLoading.SpecialUrlHandler.ReplaceUrlIfNecessary(user.ImageUrl));
 
-            var godfather = await Answer<User>(users.UserStore, done => users.LoadGodfather(done));
+            var godfather = await TestServer.Answer<User>(users.UserStore, done => users.LoadGodfather(done));
             Assert.Equal("Pate", godfather.Name);
             Assert.True(godfather.GodfatherKilometerCounter >= 13);
             Assert.Equal(TestServer.BaseUrl + "/country_flags/de.gif", godfather.CountryImageUrl);

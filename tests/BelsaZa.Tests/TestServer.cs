@@ -11,6 +11,7 @@ using BelsaZa.Server;
 using Microsoft.Extensions.DependencyInjection;
 using RenriTec;
 using RenriTec.Controllers;
+using RenriTec.ServerInterface;
 using Xamarin.Auth;
 
 namespace BelsaZa.Tests
@@ -36,6 +37,15 @@ namespace BelsaZa.Tests
             BaseUrl = server.Urls.First();
             Data = server.Services.GetRequiredService<ServerData>();
             Environment.SetEnvironmentVariable("BELSAZA_SERVER", BaseUrl);
+        }
+
+        /// <summary>Runs a store call and waits for its callback, or for the error it raises.</summary>
+        public static Task<T> Answer<T>(RESTStore store, Action<Action<T>> call)
+        {
+            var answer = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
+            store.OnNetworkingError += e => answer.TrySetException(e);
+            call(result => answer.TrySetResult(result));
+            return answer.Task.WaitAsync(TimeSpan.FromSeconds(20));
         }
 
         /// <summary>A new app database with the tables of a first start.</summary>
