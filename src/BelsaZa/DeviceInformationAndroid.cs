@@ -40,13 +40,12 @@ namespace BelsaZa {
         }
 
         /// <summary>
-        /// Same number parse as the version check: "1.2" works, "1.2.3" throws and is caught by the
-        /// property above.
+        /// The version name as the manifest gives it, e.g. "1.2.3" or "1.10".
         /// </summary>
-        private double GetCurrentAppVersion() {
+        private string GetCurrentAppVersion() {
             var packageInfo = context.PackageManager.GetPackageInfo(context.PackageName, 0);
             var versionString = packageInfo.VersionName;
-            return double.Parse(versionString, CultureInfo.InvariantCulture);
+            return versionString;
         }
 
         public string GetAndroidVersion() {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
@@ -126,6 +127,7 @@ namespace BelsaZa.Tests
             var byTime = await TestServer.Answer<IEnumerable<Challenge>>(store, done => store.LoadChallenges(done, category, null));
             Assert.Equal(new[] { berlin.id, munich.id }, byTime.Select(c => c.id));
             var here = new ActivityRecord { Latitude = 48.1, Longitude = 11.6 };
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");  // a decimal comma on the phone
             var nearest = (await TestServer.Answer<IEnumerable<Challenge>>(store, done => store.LoadChallenges(done, category, here))).ToList();
             Assert.Equal(new[] { "Munich", "Berlin" }, nearest.Select(c => c.title));
             Assert.Equal(48.14, nearest[0].location.latitude);

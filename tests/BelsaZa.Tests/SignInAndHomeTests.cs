@@ -1,5 +1,6 @@
 using System;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using Android.App;
 using BelsaZa.Activities;
 using Newtonsoft.Json;
@@ -19,13 +20,20 @@ namespace BelsaZa.Tests
             TestPhone.StartFresh();
             TestPhone.SignUp(email);
 
-            // Another phone: the account signs in through the Sign in button.
+            // Another phone: the account signs in through the Sign in button. Each form is left once
+            // with back first, and its answer is still handled once (one toast).
             TestPhone.StartFresh();
+            Phone.Tap("register_btn");
+            Phone.Back();
+            Assert.Single(Regex.Matches(TestPhone.SignUp(email), "toast: Failed to Sign In"));
+            Phone.Back();
+            Phone.Tap("login_btn");
+            Phone.Back();
             Phone.Tap("login_btn");
             Phone.Type("email", email);
             Phone.Type("password", "wrong1");
             Phone.Tap("submit");
-            Assert.Contains("toast: Failed to Sign In", Phone.Screen());
+            Assert.Single(Regex.Matches(Phone.Screen(), "toast: Failed to Sign In"));
 
             Phone.Type("email", email);
             Phone.Type("password", "secret1");

@@ -70,6 +70,7 @@ namespace BelsaZa.Tests
         [InlineData("5", "1", "", ActivityType.Running, -1, "duration:Please enter a duration (minutes)")]
         [InlineData("5", "1", "60", ActivityType.Running, -1, "duration:Invalid minutes value")]
         [InlineData("5", "x", "10", ActivityType.Running, -1, "duration:Please enter a valid duration")]
+        [InlineData("5", "1", "x", ActivityType.Running, -1, "duration:Please enter a valid duration")]
         [InlineData("5", "1", "10", ActivityType.Running, 0, "duration:The participation date cannot be blank")]
         [InlineData("5", "1", "10", ActivityType.Running, 1, "duration:Invalid participation date")]
         public void ManualAttemptIsRefusedAtTheFirstFault(string distance, string hours, string minutes, ActivityType type, int dayOffset, string fault)

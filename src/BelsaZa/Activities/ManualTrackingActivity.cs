@@ -21,7 +21,7 @@ namespace BelsaZa.Activities
 {
 /// <summary>
 /// SingleTask means a second launch reuses this instance instead of stacking a new one, and
-/// OnCreate is not run again for it.
+/// OnCreate is not run again for it; OnNewIntent takes the new launch's challenge.
 /// </summary>
 [Activity(Label = "Track your km manually", Icon = "@drawable/ic_launcher", LaunchMode = LaunchMode.SingleTask, Theme = "@style/Theme.obnoria",
           ScreenOrientation = ScreenOrientation.Portrait)]
@@ -74,6 +74,14 @@ public class ManualTrackingActivity : ApplicationActivity, IBackgroundImageActiv
 		if (challenge != null) {
 			Title = "Submit km to " + challenge.title;
 		}
+	}
+
+	protected override void OnNewIntent (Intent intent)
+	{
+		base.OnNewIntent (intent);
+		Intent = intent;
+		challenge = getNextChallengeFromIntent ();
+		Title = challenge != null ? "Submit km to " + challenge.title : "Track your km manually";
 	}
 
 	/// <summary>

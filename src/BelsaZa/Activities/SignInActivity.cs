@@ -80,11 +80,13 @@ namespace BelsaZa.Activities
 
             authController.OnNetworkingException += guiHelper.NetworkingErrorHandler;
             
-            // The handlers are added again on every click, so repeated clicks stack duplicate
-            // subscriptions and Completed can run more than once.
+            // Each click removes the handlers before adding them, so repeated clicks keep a
+            // single subscription and Completed runs once.
             registerButton.Click += (object sender, EventArgs e) =>
             {
                 //attach event
+                signUpAuthenticator.Completed -= LoginAuthenticator_Completed;
+                signUpAuthenticator.Error -= LoginAuthenticator_Error;
                 signUpAuthenticator.Completed += LoginAuthenticator_Completed;
                 signUpAuthenticator.Error += LoginAuthenticator_Error;
                 //get login view
@@ -96,6 +98,8 @@ namespace BelsaZa.Activities
             btSignIn.Click += (object sender, EventArgs e) =>
             {
                 //attach event
+                loginAuthenticator.Completed -= LoginAuthenticator_Completed;
+                loginAuthenticator.Error -= LoginAuthenticator_Error;
                 loginAuthenticator.Completed += LoginAuthenticator_Completed;
                 loginAuthenticator.Error += LoginAuthenticator_Error;
                 //get login view

@@ -294,6 +294,8 @@ namespace BelsaZa.Activities
 
         private void ConnectControllerEventWhenRunning()
         {
+            // A restart on this screen replaces the earlier subscriptions instead of adding to them.
+            DeattachtControllerEventsWhenRunning();
             _attemptController.ActivityRecordReceived += HandleActivityRecordReceived;
             monitorWrapper.Monitor = _attemptController.CurrentMonitor;
         }
@@ -303,12 +305,9 @@ namespace BelsaZa.Activities
             _attemptController.ChallengeStarted -= startingController.HandleChallengeStarted;
             _attemptController.ChallengeStopped -= stoppingController.HandleTrackingStopped;
             _attemptController.OnNetworkingError -= guiHelper.NetworkingErrorHandler;
-            // Mirrors the connect step, but the state is evaluated again at teardown. Handlers
-            // added while running stay attached if the attempt has since left the Running state.
-            if (_attemptController.GetAttemptStateInRelationToChallenge(challenge) == ChallengeAttemptState.Running)
-            {
-                DeattachtControllerEventsWhenRunning();
-            }
+            // Removed whatever the state is now, so handlers added while running don't stay
+            // attached after the attempt has stopped; removing ones never added does nothing.
+            DeattachtControllerEventsWhenRunning();
         }
 
         private void DeattachtControllerEventsWhenRunning()

@@ -146,6 +146,8 @@ namespace BelsaZa.Activities
                     _guiHelper.HideProgressDialog();
                     return;
                 }
+                // A load that ran meanwhile (sync menu, restart) may have filled the list already.
+                _activities.Clear();
                 foreach (var item in activityList.Items)
                 {
                     // Each item is added inside its own UI-thread action. The adapter sees the

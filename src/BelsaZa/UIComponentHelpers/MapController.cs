@@ -75,7 +75,12 @@ namespace BelsaZa.UIComponentHelpers
         {
             if (location != null)
             {
-                // Map must be ready here; no check is made.
+                if (Map == null)
+                {
+                    // Queued like FocusOnChallenge until the map is ready.
+                    OnMapReady += () => onstart(location);
+                    return;
+                }
                 activity.RunOnUiThread(() =>
                 {
                     var moveCoordinates = CameraUpdateFactory.NewLatLngZoom(

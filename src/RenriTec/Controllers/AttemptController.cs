@@ -157,8 +157,8 @@ namespace RenriTec.Controllers
         public abstract bool IsTrackingStartedFor(Challenge challenge);
 
         /// <summary>
-        /// Requires CurrentAttempt to be set. Every call adds another subscription of a new
-        /// calculator to the tracking service; old calculators stay subscribed.
+        /// Requires CurrentAttempt to be set. Every call subscribes a new calculator to the
+        /// tracking service; the stop sequence unsubscribes it when the attempt ends.
         /// </summary>
         internal void CreateAndConnectActivityLogAndMonitor()
         {
@@ -320,6 +320,8 @@ namespace RenriTec.Controllers
 			/// </summary>
 			internal void LastDataSynchronized(bool synchronizingWorked)
 			{
+				var distance = outer.CurrentAttempt?.Distance;
+				if (distance != null) outer.TrackingService.ActivityDataRecordReceived -= distance.ActivityRecordReceived;
 				outer.RemoveChallengeAttempts();
 				outer.TrackingService.ResetStatistics();
 				outer.TrackingService.CleanProcessingList();

@@ -28,7 +28,7 @@ namespace RenriTec.Controllers
 
         /// <summary>
         /// Creates a new attempt on the server only when none is loaded; otherwise resumes the
-        /// stored one. The challenge argument is never read.
+        /// stored one unless it is already tracking. The challenge argument is never read.
         /// </summary>
         public override void StartAttempt(Challenge challenge, ActivityType activityType, int activityId)
         {
@@ -49,7 +49,7 @@ namespace RenriTec.Controllers
                 IntelligentLogger.LogInfo("Create new ChallengeAttempt without Challenge");
                 challengeAttemptRESTStore.CreateChallengeAttempt(newAttempt, challengeAttemptCreated);
             }
-            else
+            else if (!IsTrackingStartedFor(challenge))
             {
                 // Resuming restarts tracking with the stored ids and builds a fresh distance
                 // calculator and monitor, so StartedAt is reset to now.

@@ -44,8 +44,8 @@ namespace RenriTec.Controllers
         {
             criticalTrackingDurationSent = false;
             currentAttempt = attempt;
-            // Each start creates a new Timer without stopping the previous one, so StopMonitoring
-            // only stops the latest.
+            // Each start replaces the previous Timer, which is stopped and released first.
+            timer?.Dispose();
             timer = new Timer(TIMER_INTERVAL);
             timer.Elapsed += FireMonitorUpdate;
             timer.Start();
@@ -57,13 +57,15 @@ namespace RenriTec.Controllers
         /// </summary>
         private void FireMonitorUpdate(object sender, ElapsedEventArgs e)
         {
-            if (MonitorUpdate != null)
+            // Read once, so a handler removed on another thread meanwhile can't leave it null.
+            var monitorUpdate = MonitorUpdate;
+            if (monitorUpdate != null)
             {
                 // Checked only when a handler is attached, so the one-time flag is not used up
                 // while nobody is listening.
                 bool alertUserBecauseOfCriticalDuration = CheckUserNeedAlertBecauseOfCriticalDuration(currentAttempt.Duration);
                 var args = new ChallengeAttemptMonitorUpdate(currentAttempt.Distance.TrackLenght, currentAttempt.Duration, alertUserBecauseOfCriticalDuration);
-                MonitorUpdate.Invoke(this, args);
+                monitorUpdate.Invoke(this, args);
             }
         }
 

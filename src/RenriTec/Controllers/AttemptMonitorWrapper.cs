@@ -10,10 +10,10 @@ namespace RenriTec.Controllers
     public class AttemptMonitorWrapper
     {
         /// <summary>
-        /// TimeSpan custom format: 1:02:03 gives "1h 2m 3s". The hours field does not include whole
-        /// days, so 25 hours shows as "1h 0m 0s".
+        /// TimeSpan custom format after the whole hours: 1:02:03 gives "1h 2m 3s", and 25 hours
+        /// shows as "25h 0m 0s".
         /// </summary>
-        private const string DURATION_FORMAT = "h'h 'm'm 's's'";
+        private const string DURATION_FORMAT = "'h 'm'm 's's'";
         private const string DURATION_DEFAULT_VALUE = "0h 0m 0s";
 
         private const string DISTANCE_DEFAULT_VALUE = "0 km";
@@ -74,7 +74,7 @@ namespace RenriTec.Controllers
             {
                 if (monitor != null)
                 {
-                    return monitor.Duration.ToString(DURATION_FORMAT);
+                    return (int)monitor.Duration.TotalHours + monitor.Duration.ToString(DURATION_FORMAT);
                 }
                 else
                 {

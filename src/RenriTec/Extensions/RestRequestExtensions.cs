@@ -61,8 +61,8 @@ namespace RenriTec.Extensions
 
             }
             // For example, resource "users" with page=2 becomes "users?page=2", and a second
-            // parameter adds "&size=10".
-            request.Resource += string.Format("{0}={1}", key, value);
+            // parameter adds "&size=10". The value is URL-encoded, so "a&b" is sent as "a%26b".
+            request.Resource += string.Format("{0}={1}", key, System.Uri.EscapeDataString(value));
 
             IntelligentLogger.LogDebug("Get Param added, new resource is: {0}", request.Resource);
         }

@@ -63,8 +63,8 @@ namespace RenriTec.Migration
 				try
 				{
 					// Uses a new connection outside the migration transaction, so this update is
-					// not rolled back with it, and failures are only logged.
-					var conn = new SQLiteConnection(dbPath, true);
+					// not rolled back with it, and failures are only logged. It is closed afterwards.
+					using var conn = new SQLiteConnection(dbPath, true);
 					var updateCommand = conn.CreateCommand(UPDATE_USER_ID, token.UserId);
 					var result = updateCommand.ExecuteNonQuery();
 					IntelligentLogger.LogDebug("Execute query {0} with result {1}", UPDATE_USER_ID, result);

@@ -36,7 +36,8 @@ namespace RenriTec.Migration
 
         public void Migrate()
         {
-            var conn = new SQLiteConnection(this.databasePath, true);
+            // Closed when Migrate returns, whether it succeeded or failed.
+            using var conn = new SQLiteConnection(this.databasePath, true);
 
                 // All migrations and the version stamp share one transaction, so a failure leaves
                 // the old version and runs every step again on the next start.

@@ -33,9 +33,10 @@ namespace RenriTec.ServerInterface
             request.Initialize();
             var response = await ExecuteTaskAsync(request);
             result.Status = response.ResponseStatus;
-            // Completed also covers HTTP error codes other than 401 and 403, so such a body would
-            // still be parsed as a list.
-            if (response.ResponseStatus != ResponseStatus.Completed) return result;
+            // Completed also covers HTTP error codes; those count as an error, so an error body
+            // is not parsed as a list.
+            if (result.Status == ResponseStatus.Completed && !response.IsSuccessful) result.Status = ResponseStatus.Error;
+            if (result.Status != ResponseStatus.Completed) return result;
             // Uses default Newtonsoft settings, not the UTC settings of Deserializer.
             result.Items = JsonConvert.DeserializeObject<IList<Activity>>(response.Content);
             return result;

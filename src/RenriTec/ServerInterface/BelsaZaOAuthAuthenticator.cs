@@ -96,7 +96,7 @@ namespace RenriTec.ServerInterface
                 if (UserAccount == null)
                 {
                     string accountJson = await SecureStorage.GetAsync("belsaza_account");
-                    UserAccount = JsonConvert.DeserializeObject<Account>(accountJson);
+                    if (accountJson != null) UserAccount = JsonConvert.DeserializeObject<Account>(accountJson);
                 }
 
             }

@@ -46,9 +46,9 @@ namespace RenriTec.ServerInterface
 
 		private void EnhanceChallengeAttemptObjectWithId(IRestResponse response, ChallengeAttempt challengeAttempt)
 		{
-			// The new id is read from the last path segment of the Location header; a missing
-			// header throws on Value.
-			Parameter locationParameter = response.Headers.SingleOrDefault(l => l.Name.Equals("Location"));
+			// The new id is read from the last path segment of the Location header, whatever the
+			// case of its name; a missing header throws on Value.
+			Parameter locationParameter = response.Headers.SingleOrDefault(l => l.Name.Equals("Location", StringComparison.OrdinalIgnoreCase));
 			string locationValue = locationParameter.Value.ToString();
 			int id = getIdOnLastPositionOfAURL(locationValue);
 			challengeAttempt.ChallengeAttemptId = id;

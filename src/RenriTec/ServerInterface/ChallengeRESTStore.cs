@@ -3,6 +3,7 @@ using RenriTec.Model;
 using RenriTec.Extensions;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using RestSharp;
 
 namespace RenriTec.ServerInterface
@@ -23,14 +24,14 @@ namespace RenriTec.ServerInterface
         }
 
 		/// <summary>
-		/// Coordinates use the current culture's ToString, so the decimal separator follows the
-		/// device settings.
+		/// Coordinates are written with the invariant culture, so the decimal separator is always
+		/// a point whatever the device settings.
 		/// </summary>
 		private void AddCurrentPositionToRequest(ActivityRecord currentLocation, IRestRequest loadChallengeRequest)
 		{
 			if (currentLocation != null) {
-				loadChallengeRequest.AddGetParam("latitude", currentLocation.Latitude.ToString());
-				loadChallengeRequest.AddGetParam("longitude", currentLocation.Longitude.ToString());
+				loadChallengeRequest.AddGetParam("latitude", currentLocation.Latitude.ToString(CultureInfo.InvariantCulture));
+				loadChallengeRequest.AddGetParam("longitude", currentLocation.Longitude.ToString(CultureInfo.InvariantCulture));
 			} else {
 				IntelligentLogger.LogWarn("load challenges with NO position-informations");
 			}
@@ -68,7 +69,7 @@ namespace RenriTec.ServerInterface
 
 		private void enrichChallengeWithId(Challenge challenge, IRestResponse response)
 		{
-			Parameter locationParameter = response.Headers.SingleOrDefault(l => l.Name.Equals("Location"));
+			Parameter locationParameter = response.Headers.SingleOrDefault(l => l.Name.Equals("Location", StringComparison.OrdinalIgnoreCase));
 			string locationValue = locationParameter.Value.ToString();
 			int id = getIdOnLastPositionOfAURL(locationValue);
 			challenge.id = id;

@@ -86,7 +86,7 @@ namespace RenriTec.ServerInterface
 		protected RestRequestAsyncHandle ExecuteAsync<T>(IRestRequest request, Action<IRestResponse<T>, RestRequestAsyncHandle> callback, Action<Exception> errorCallback){
 			// Captured by the completion lambda so that the callback can stop the same timer the
 			// request was started with.
-			System.Timers.Timer timeoutTimer;
+			System.Timers.Timer timeoutTimer = null;
             try
             {
                 timeoutTimer = this.CreateAndStartTimeoutTimerIfFlagSet();
@@ -103,6 +103,7 @@ namespace RenriTec.ServerInterface
             {
                 // Only NotAuthenticatedException is caught here; any other exception from starting
                 // the request reaches the caller.
+                timeoutTimer?.Stop();
                 RaiseErrorEvent(new NotAuthenticatedException("Error during request", e), null, errorCallback);
             }
             // Returning null means the request was never started and the error was already
@@ -155,9 +156,10 @@ namespace RenriTec.ServerInterface
 				return requestHandle;
 			}
 			catch(Exception e) {
-				// Every exception is wrapped as NotAuthenticatedException here, so a subscriber
-				// can't tell a failed start from an authorisation problem.
-				RaiseErrorEvent (new NotAuthenticatedException ("Error during request", e), null, errorCallback);
+				// Only an authorisation problem is reported as NotAuthenticatedException; any other
+				// failed start is a NetworkingException.
+				StopManualTimer (timeoutTimer);
+				RaiseErrorEvent (e is NotAuthenticatedException ? new NotAuthenticatedException ("Error during request", e) : new NetworkingException (e, "Error during request"), null, errorCallback);
 			}
 			return null;
 		}
@@ -284,8 +286,8 @@ namespace RenriTec.ServerInterface
 				// single exception text such as "a, b".
 				var deserializer = new Deserializer();
 				ResponseDto responseDto = deserializer.Deserialize<ResponseDto>(response.Content);
-				// If the body has no messages, string.Join throws on the null list.
-				var handlerException = new NotAcceptableException(string.Join(", ", responseDto.Messages));
+				// An empty body or one without messages gives an empty text.
+				var handlerException = new NotAcceptableException(string.Join(", ", responseDto?.Messages ?? new string[0]));
 				RaiseErrorEvent (handlerException, handle, errorCallback);
 				return false;
 			default:

@@ -54,11 +54,14 @@ namespace RenriTec.ServerInterface
 
         public string Serialize(object obj, bool ignoreDefaultValues)
         {
+            // Set on every call, so a call with false includes default values again.
             if (ignoreDefaultValues)
             {
-                // This changes the shared settings, so once set, later calls with false still
-                // ignore default values.
                 serializationSettings.DefaultValueHandling = DefaultValueHandling.Ignore;
+            }
+            else
+            {
+                serializationSettings.DefaultValueHandling = DefaultValueHandling.Include;
             }
 
             String requestedContent = JsonConvert.SerializeObject(obj, Formatting.Indented, serializationSettings);

@@ -182,10 +182,10 @@ namespace RenriTec.Tracking
 			foreach (var activityRecodsOfAttempt in distincRecordsByAttempt) {
 				IntelligentLogger.LogDebug("Group {0} contains {1} records. Now synchronizing", activityRecodsOfAttempt.Key, activityRecodsOfAttempt.Value.Count);
 
-				// Records are marked in flight only after the request is started; the async call
-				// returns first, so a very fast callback could run before they are added.
-				activityRecordRestStore.CreateActivityRecords(activityRecodsOfAttempt.Value, activityRecodsOfAttempt.Key, RecordsSuccessfullySynchronized, RemoveActivityRecordsFromProcessingListInErrorCase);
+				// Records are marked in flight before the request is started, so even a very fast
+				// callback finds them there to remove.
 				AddRecordsToProcessingRecords(activityRecodsOfAttempt.Value);
+				activityRecordRestStore.CreateActivityRecords(activityRecodsOfAttempt.Value, activityRecodsOfAttempt.Key, RecordsSuccessfullySynchronized, RemoveActivityRecordsFromProcessingListInErrorCase);
 				syncWasStarted = true;
 			}
 			return syncWasStarted;

@@ -68,9 +68,8 @@ namespace RenriTec.Validator
                     return false;
                 }
 
-                // int.Parse throws on non-numeric minutes here, before the try around the
-                // conversion.
-                if (int.Parse(minutes) > 59)
+                // Non-numeric minutes pass this check and are refused by the conversion below.
+                if (int.TryParse(minutes, out int parsedMinutes) && parsedMinutes > 59)
                 {
                     durationFaultAction.Invoke("Invalid minutes value");
                     return false;

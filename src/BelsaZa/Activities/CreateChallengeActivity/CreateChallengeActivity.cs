@@ -97,12 +97,12 @@ namespace BelsaZa.Activities.CreateChallengeActivity
 			return dateTimePicker.CreateDatePickerDialog (id);
 		}
         /// <summary>
-        /// Every fix recentres the map. Listening stops at the first fix more accurate than the
+        /// Every fix recentres the map, if the layout has one. Listening stops at the first fix more accurate than the
         /// threshold, so the map and the event position stay on that fix.
         /// </summary>
         private void NewLocationReceived(ActivityRecord currentLocation)
         {
-			mapController.onstart (currentLocation);
+			mapController?.onstart (currentLocation);
 
             if (currentLocation.Accuracy < locationAccuracyThreshold)
             {

@@ -37,6 +37,7 @@ namespace Android.App
         protected virtual void OnStop() { }
         protected virtual void OnDestroy() { }
         protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data) { }
+        protected virtual void OnNewIntent(Intent intent) { }
         protected virtual Dialog OnCreateDialog(int id) => null;
         public virtual void OnBackPressed() => Finish();
         public virtual bool OnCreateOptionsMenu(IMenu menu) => true;
@@ -49,6 +50,7 @@ namespace Android.App
         internal void Stop() => OnStop();
         internal void Destroy() => OnDestroy();
         internal void ActivityResult(int requestCode, Result resultCode, Intent data) => OnActivityResult(requestCode, resultCode, data);
+        internal void NewIntent(Intent intent) => OnNewIntent(intent);
 
         public void SetContentView(int layoutResID) => Content = LayoutInflater.Inflate(layoutResID, null);
         public void SetContentView(View view) => Content = view;

@@ -326,6 +326,7 @@ namespace Android.App
                 stack.Add(activity);
                 activity.Create();
             }
+            else existing.NewIntent(intent);
             Settle();
         }
 
