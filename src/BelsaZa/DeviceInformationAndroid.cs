@@ -1,6 +1,5 @@
 using Android.Content;
 using RenriTec;
-using System.Globalization;
 using Android.OS;
 
 namespace BelsaZa {

@@ -103,7 +103,7 @@ namespace RenriTec.ServerInterface
             {
                 // Only NotAuthenticatedException is caught here; any other exception from starting
                 // the request reaches the caller.
-                timeoutTimer?.Stop();
+                StopManualTimer(timeoutTimer);
                 RaiseErrorEvent(new NotAuthenticatedException("Error during request", e), null, errorCallback);
             }
             // Returning null means the request was never started and the error was already

@@ -97,8 +97,8 @@ namespace BelsaZa.Activities.CreateChallengeActivity
 			return dateTimePicker.CreateDatePickerDialog (id);
 		}
         /// <summary>
-        /// Every fix recentres the map, if the layout has one. Listening stops at the first fix more accurate than the
-        /// threshold, so the map and the event position stay on that fix.
+        /// Every fix recentres the map, if the layout has one. Listening stops at the first fix
+        /// more accurate than the threshold, so the map and the event position stay on that fix.
         /// </summary>
         private void NewLocationReceived(ActivityRecord currentLocation)
         {
