@@ -24,14 +24,14 @@ namespace RenriTec.Controllers
                 controller = new AttemptControllerWithoutChallenge();
                 // Injection must come before InitializeController, which throws while
                 // challengeAttemptDBStore is still null.
-                InitializeAndInjectMember(geolocationStore, dbPath, connectivityManager, deviceInformationManager, (AttemptControllerWithoutChallenge)controller);
+                InitializeAndInjectMember(geolocationStore, dbPath, connectivityManager, deviceInformationManager, controller);
                 controller.InitializeController();
             }
             else
             {
                 controller = new AttemptControllerWithChallenge();
-                InitializeAndInjectMember(geolocationStore, dbPath, connectivityManager, deviceInformationManager, (AttemptControllerWithChallenge)controller);
-                ((AttemptControllerWithChallenge) controller).InitializeController();
+                InitializeAndInjectMember(geolocationStore, dbPath, connectivityManager, deviceInformationManager, controller);
+                controller.InitializeController();
             }
 
             controller.RegisterAuthenticationController(authController);

@@ -1,7 +1,6 @@
 using System;
 using RenriTec.DataAccess;
 using RenriTec.ServerInterface;
-using RenriTec.ServerInterface;
 using RenriTec.Model;
 using RenriTec.Enums;
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using RenriTec.ServerInterface;
 using RenriTec.DataAccess;
 using RenriTec.Model;
-using RenriTec.ServerInterface;
 using Xamarin.Auth;
 using OAuth2Authenticator = Xamarin.Auth.OAuth2Authenticator;
 using Xamarin.Essentials;

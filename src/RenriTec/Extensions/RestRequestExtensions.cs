@@ -2,7 +2,6 @@ using System;
 using Android.Util;
 using Android.Net;
 using System.Collections.Generic;
-using RenriTec.Logging;
 using SQLite;
 using RestSharp;
 using RenriTec.ServerInterface;
@@ -49,7 +48,7 @@ namespace RenriTec.Extensions
             // we need to add our key=value as get parameters
             // after the url so it will look like:
             // "http://domain.tdl/path?key=value" 
-            if (new string(request.Resource.ToCharArray()).Contains("?"))
+            if (request.Resource.Contains("?"))
             {
                 request.Resource += "&";
                 IntelligentLogger.LogDebug("already some params added, added a &-sign");

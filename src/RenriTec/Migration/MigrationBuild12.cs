@@ -1,5 +1,4 @@
 using System;
-using RenriTec.Logging;
 using SQLite;
 using RenriTec.ServerInterface;
 using RenriTec.DataAccess;

@@ -1,4 +1,3 @@
-using RenriTec.Logging;
 using SQLite;
 using Android.Util;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using RenriTec.Logging;
 using SQLite;
 using System.Linq;
 

@@ -3,7 +3,6 @@ using RestSharp;
 using RenriTec.Model;
 using System.Threading.Tasks;
 using System.Collections.Generic;
-using RenriTec.Model;
 using RenriTec.ServerInterface;
 using Newtonsoft.Json;
 using RenriTec.Extensions;

@@ -42,7 +42,7 @@ namespace RenriTec.ServerInterface
 			string root = "challenge";
 			IRestRequest loadChallengeRequest = new RestRequest(Method.POST)
 			{
-                Resource = string.Format("/challenges")
+                Resource = "/challenges"
 			};
 
 			loadChallengeRequest.Initialize(root);

@@ -9,7 +9,6 @@ using System.Net;
 using RestSharp.Authenticators;
 using System.Threading.Tasks;
 using RenriTec.Extensions;
-using RenriTec.CenterManager;
 
 namespace RenriTec.ServerInterface
 {
