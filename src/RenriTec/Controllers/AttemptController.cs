@@ -105,15 +105,15 @@ namespace RenriTec.Controllers
             CheckControllerInizialized();
 
             CurrentAttempt = null;
-            List<ChallengeAttempt> resitablesChallengeAttempts = new List<ChallengeAttempt>(challengeAttemptDBStore.GetAllChallengeAttempts());
+            List<ChallengeAttempt> storedChallengeAttempts = new List<ChallengeAttempt>(challengeAttemptDBStore.GetAllChallengeAttempts());
 
-            if (resitablesChallengeAttempts.Count > 1)
+            if (storedChallengeAttempts.Count > 1)
             {
                 IntelligentLogger.LogError("There exist more than one ChallengeAt\tttempt in the database. This is a illegal state.");
             }
-            else if (resitablesChallengeAttempts.Count > 0)
+            else if (storedChallengeAttempts.Count > 0)
             {
-                CurrentAttempt = resitablesChallengeAttempts[0];
+                CurrentAttempt = storedChallengeAttempts[0];
             }
         }
 

@@ -33,8 +33,8 @@ namespace RenriTec.DataAccess
             {
                 // MinValue marks the update check as never done, so the first version check always
                 // counts as due.
-                var isInitiallyUsed = new Settings() { LastCheckForUpdate = DateTime.MinValue };
-                Insert(isInitiallyUsed);
+                var defaultSettings = new Settings() { LastCheckForUpdate = DateTime.MinValue };
+                Insert(defaultSettings);
                 IntelligentLogger.LogInfo("Initialized default settings");
             }
         }

@@ -40,14 +40,14 @@ namespace RenriTec.ServerInterface
 		public void CreateChallenge(Action<Challenge> callback, Challenge challenge)
 		{
 			string root = "challenge";
-			IRestRequest loadChallengeRequest = new RestRequest(Method.POST)
+			IRestRequest createChallengeRequest = new RestRequest(Method.POST)
 			{
                 Resource = "/challenges"
 			};
 
-			loadChallengeRequest.Initialize(root);
-			loadChallengeRequest.AddBody(challenge);
-			ExecuteAsync(loadChallengeRequest, (response, handle) => challengeCreated(response, callback, challenge));
+			createChallengeRequest.Initialize(root);
+			createChallengeRequest.AddBody(challenge);
+			ExecuteAsync(createChallengeRequest, (response, handle) => challengeCreated(response, callback, challenge));
 		}
 
 		/// <summary>

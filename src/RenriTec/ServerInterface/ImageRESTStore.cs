@@ -12,14 +12,14 @@ namespace RenriTec.ServerInterface
 		public ImageRESTStore() : base("",ServerApiVersion.v2){}
 		public void LoadImage(string imageURL, Action<byte[], string> callback)
 		{
-			IRestRequest loadChallengeRequest = new RestRequest(Method.GET)
+			IRestRequest loadImageRequest = new RestRequest(Method.GET)
 			{
 				Resource = string.Format(imageURL)
 			};
 
-			loadChallengeRequest.Initialize();
+			loadImageRequest.Initialize();
 			IntelligentLogger.LogDebug("Loading Image with URL{0}", imageURL);
-			ExecuteAsync(loadChallengeRequest, (response, handle) => ImageLoaded(response, callback, imageURL));
+			ExecuteAsync(loadImageRequest, (response, handle) => ImageLoaded(response, callback, imageURL));
 		}
 
 		/// <summary>
