@@ -6,7 +6,6 @@ using Android.OS;
 using Android.Runtime;
 using RenriTec;
 using RenriTec.Model;
-using RenriTec;
 
 namespace BelsaZa
 {

@@ -3,7 +3,6 @@ using RenriTec.Controllers;
 using RenriTec.ServerInterface;
 using Android.App;
 using BelsaZa.Listeners;
-using BelsaZa.Library.Controllers;
 using Android.Content;
 using Android.Support.V7.App;
 

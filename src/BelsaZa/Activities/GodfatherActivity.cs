@@ -12,7 +12,6 @@ using Android.Widget;
 using Newtonsoft.Json;
 using SQLite;
 using BelsaZa.Activities;
-using BelsaZa.CustomControls;
 using BelsaZa.Library;
 using RenriTec;
 using RenriTec.Controllers;

@@ -246,7 +246,7 @@ public class ManualTrackingActivity : ApplicationActivity, IBackgroundImageActiv
 
 		ChallengeAttemptRESTStore challengeAttemptRESTStore = new ChallengeAttemptRESTStore (RenriTec.StaticConfiguration.ServerAddress("https://tracking.example/api"), deviceInformation);
 
-		challengeAttemptRESTStore.OnNetworkingError += new System.Action<Exception>(ex => guiHelper.NetworkingErrorHandler (ex));
+		challengeAttemptRESTStore.OnNetworkingError += guiHelper.NetworkingErrorHandler;
 
 		var authController = new AuthenticationControllerFactory ().CreateAuthenticationController (this);
 		authController.HandleAuthenticationFor (challengeAttemptRESTStore);

@@ -11,7 +11,6 @@ using System.Timers;
 using BelsaZa.Library;
 using Android.Support.V7.Widget;
 using System.Linq;
-using RenriTec.Model;
 using RenriTec;
 using static Android.Support.V7.Widget.RecyclerView;
 using Android.Graphics;

@@ -6,7 +6,6 @@ using Android.OS;
 using RenriTec.Controllers;
 using RenriTec.ServerInterface;
 using System.Threading.Tasks;
-using BelsaZa.Library.Controllers;
 
 using Android.Graphics.Drawables;
 

@@ -12,11 +12,9 @@ using Microsoft.AppCenter.Crashes;
 using Newtonsoft.Json;
 using System;
 using BelsaZa.Activities;
-using BelsaZa.DialogActivities;
 using BelsaZa.Library;
 using BelsaZa.Listeners;
 using RenriTec;
-using RenriTec.Authentication;
 using RenriTec.Model;
 
 namespace BelsaZa.Activities

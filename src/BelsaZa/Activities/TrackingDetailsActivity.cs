@@ -15,8 +15,6 @@ using RenriTec;
 using System.Runtime.CompilerServices;
 using Android.Net;
 using Android.Support.V4.App;
-using BelsaZa.Fragments;
-using BelsaZa.Services;
 using Android.Support.V4.Content;
 using Xamarin.Auth;
 using Android.Util;

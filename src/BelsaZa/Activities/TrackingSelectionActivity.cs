@@ -14,8 +14,6 @@ using Android.Support.V7.Widget;
 using Com.Karumi.Dexter;
 using Com.Karumi.Dexter.Listener.Multi;
 using BelsaZa.Adapters;
-using BelsaZa.CustomControls;
-using BelsaZa.Data;
 using BelsaZa.Library;
 using BelsaZa.Listeners;
 using RenriTec.Controllers;

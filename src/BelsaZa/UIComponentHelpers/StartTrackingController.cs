@@ -3,7 +3,6 @@ using Android.App;
 using Activity = Android.App.Activity;
 using Android.Content;
 using Android.Runtime;
-using BelsaZa.Utils;
 using RenriTec;
 using RenriTec.Controllers;
 using RenriTec.Model;

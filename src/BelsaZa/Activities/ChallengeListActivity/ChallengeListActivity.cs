@@ -236,7 +236,7 @@ namespace BelsaZa.Activities.ChallengeListActivity
 		private void CreateChallengeStore()
 		{
 		    challengeStore = new ChallengeRESTStore();
-			challengeStore.OnNetworkingError += new System.Action<System.Exception>(guiHelper.NetworkingErrorHandler);
+			challengeStore.OnNetworkingError += guiHelper.NetworkingErrorHandler;
 			authController.HandleAuthenticationFor (challengeStore);
 		}
 

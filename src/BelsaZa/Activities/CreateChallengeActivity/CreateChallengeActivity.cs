@@ -168,7 +168,7 @@ namespace BelsaZa.Activities.CreateChallengeActivity
 		private ChallengeRESTStore InitChallengeRESTStore()
 		{
 		    ChallengeRESTStore challengeStore = new ChallengeRESTStore();
-			challengeStore.OnNetworkingError += new System.Action<Exception>(ex => guiHelper.NetworkingErrorHandler (ex));
+			challengeStore.OnNetworkingError += guiHelper.NetworkingErrorHandler;
 
 			var authController = new AuthenticationControllerFactory ().CreateAuthenticationController (this);
 			authController.HandleAuthenticationFor (challengeStore);
