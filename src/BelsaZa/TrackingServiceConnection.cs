@@ -43,7 +43,7 @@ namespace BelsaZa
         public void CreateServiceBindingAndStartService(Activity activity, bool withoutChallenge)	
         {
 			Intent i = new Intent(activity, typeof(AndroidTrackingService));
-			i.PutExtra("WITHOUT_CHALLENGE_PARAM", withoutChallenge);
+			i.PutExtra(AndroidTrackingService.WITHOUT_CHALLENGE_PARAM, withoutChallenge);
 			activity.StartService(i);
 
 			// Binds through the application context so the binding does not depend on the

@@ -62,7 +62,7 @@ namespace BelsaZa.Activities
         /// <returns>A single User.</returns>
         private User GetUserFromIntent()
         {
-            var userJson = Intent.GetStringExtra("userJson");
+            var userJson = Intent.GetStringExtra(ProfileActivity.USER_INTENT_KEY);
             var deserializer = new Deserializer();
             var user = deserializer.Deserialize<User>(userJson);
             return user;

@@ -260,7 +260,7 @@ public class ManualTrackingActivity : ApplicationActivity, IBackgroundImageActiv
 	/// </summary>
 	private Challenge getNextChallengeFromIntent()
 	{
-		string nextChallengeJson = Intent.GetStringExtra ("nextChallengeJson");
+		string nextChallengeJson = Intent.GetStringExtra (ChallengeListActivity.ChallengeListActivity.NEXT_CHALLENGE_INTENT_KEY);
 
 		if(!String.IsNullOrEmpty(nextChallengeJson))
 		{

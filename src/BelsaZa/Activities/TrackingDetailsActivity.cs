@@ -317,13 +317,13 @@ namespace BelsaZa.Activities
         #endregion
 
         /// <summary>
-        /// Returns null when the "nextChallengeJson" extra is missing or empty, which means
+        /// Returns null when the NEXT_CHALLENGE_INTENT_KEY extra is missing or empty, which means
         /// connect-only mode without a challenge.
         /// </summary>
         private Challenge getNextChallengeFromIntent()
         {
 
-            String challengeAsJson = Intent.GetStringExtra("nextChallengeJson");
+            String challengeAsJson = Intent.GetStringExtra(ChallengeListActivity.ChallengeListActivity.NEXT_CHALLENGE_INTENT_KEY);
 
             if (!String.IsNullOrEmpty(challengeAsJson))
             {

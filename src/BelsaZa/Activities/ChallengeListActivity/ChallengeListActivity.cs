@@ -146,7 +146,7 @@ namespace BelsaZa.Activities.ChallengeListActivity
 		{
 			base.OnActivityResult(requestCode, resultCode, data);
 			if (requestCode == CREATE_CHALLENGE_REQUEST && resultCode == Result.Ok) {
-				if(data.GetBooleanExtra("challengeCreated", false)) {
+				if(data.GetBooleanExtra(CreateChallengeActivity.CreateChallengeActivity.CREATE_CHALLENGE_ACTIVIY_RESULT_KEY, false)) {
 					StartLoadingChallenges ();
 				}
 		    }
@@ -242,7 +242,7 @@ namespace BelsaZa.Activities.ChallengeListActivity
 
 		private TrackingService CreateTrackingService()
 		{
-			ConnectivityService connectivityService = new ConnectivityService((ConnectivityManager)GetSystemService("connectivity"));
+			ConnectivityService connectivityService = new ConnectivityService((ConnectivityManager)GetSystemService(Context.ConnectivityService));
 		    ActivityRecordDBStore activityRecordDBStore = new ActivityRecordDBStore(DatabaseHelper.DbPath);
 			ActivityRecordRESTStore activityRecordRESTStore = new ActivityRecordRESTStore();
 
