@@ -11,11 +11,11 @@ namespace BelsaZa {
         /// only after that, so anything raised during Initialize reaches no sign-in screen.
         /// </summary>
         public AuthenticationController CreateAuthenticationController(Activity context) {
-            var authenticatio = new AuthenticationController(DatabaseHelper.DbPath, OAuthFactory.BuildAuthenticator());
-            var task = authenticatio.Initialize();
+            var authController = new AuthenticationController(DatabaseHelper.DbPath, OAuthFactory.BuildAuthenticator());
+            var task = authController.Initialize();
             task.Wait();
-            authenticatio.NotSignedIn += () => ShowSignInActivity(context);
-            return authenticatio;
+            authController.NotSignedIn += () => ShowSignInActivity(context);
+            return authController;
         }
 
         /// <summary>

@@ -180,9 +180,9 @@ namespace BelsaZa.Activities
         private void ShowTrackingSelectionActivity()
         {
             guiHelper.HideProgressDialog();
-            var profileActiv = new Intent(this, typeof(Activities.TrackingSelectionActivity));
-            profileActiv.AddFlags(ActivityFlags.ClearTop);
-            this.StartActivity(profileActiv);
+            var trackingSelectionActiv = new Intent(this, typeof(Activities.TrackingSelectionActivity));
+            trackingSelectionActiv.AddFlags(ActivityFlags.ClearTop);
+            this.StartActivity(trackingSelectionActiv);
             Finish();
         }
 

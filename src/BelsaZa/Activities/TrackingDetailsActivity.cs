@@ -35,7 +35,7 @@ namespace BelsaZa.Activities
         AttemptController _attemptController;
         TrackingServiceConnection trackingServiceConnection;
 
-        MapController mapInitializingController;
+        MapController mapController;
         StartTrackingController startingController;
         StopTrackingController stoppingController;
         RawLocationStore rawLocationStore;
@@ -235,16 +235,16 @@ namespace BelsaZa.Activities
             SupportMapFragment googleMapFragment = (SupportMapFragment)SupportFragmentManager.FindFragmentById(Resource.Id.map);
             if (googleMapFragment != null)
             {
-                mapInitializingController = new MapController(googleMapFragment, this);
+                mapController = new MapController(googleMapFragment, this);
                 if (challenge != null)
                 {
                     //initialize with challenge start and end
-                    mapInitializingController.FocusOnChallenge(challenge);
+                    mapController.FocusOnChallenge(challenge);
                 }
                 else
                 {
                     //initialize with last known position
-                    mapInitializingController.onstart(rawLocationStore.LastKnownPosition);
+                    mapController.CenterOnLocation(rawLocationStore.LastKnownPosition);
                 }
             }
             else
@@ -372,7 +372,7 @@ namespace BelsaZa.Activities
 
         void HandleActivityRecordReceived(ActivityRecord record)
         {
-            mapInitializingController.onstart(record);
+            mapController.CenterOnLocation(record);
         }
 
         void CreateNewOrConnectToTrackingService()

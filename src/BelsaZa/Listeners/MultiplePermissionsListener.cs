@@ -19,15 +19,15 @@ namespace BelsaZa.Listeners
     /// </summary>
     public class MultiplePermissionsListener : Java.Lang.Object, IMultiplePermissionsListener
     {
-        private ApplicationActivity _signInactivity = null;
+        private ApplicationActivity _activity = null;
         
         public MultiplePermissionsListener(ApplicationActivity activity)
         {
-            _signInactivity = activity;
+            _activity = activity;
         }
         public void OnPermissionRationaleShouldBeShown(IList<PermissionRequest> p0, IPermissionToken token)
         {
-            _signInactivity.ShowRequestPermissionRationale(token);
+            _activity.ShowRequestPermissionRationale(token);
         }
 
         /// <summary>

@@ -71,14 +71,14 @@ namespace BelsaZa.UIComponentHelpers
         /// <summary>
         /// Null location only logs a warning; the camera stays where it is.
         /// </summary>
-        public void onstart(ActivityRecord location)
+        public void CenterOnLocation(ActivityRecord location)
         {
             if (location != null)
             {
                 if (Map == null)
                 {
                     // Queued like FocusOnChallenge until the map is ready.
-                    OnMapReady += () => onstart(location);
+                    OnMapReady += () => CenterOnLocation(location);
                     return;
                 }
                 activity.RunOnUiThread(() =>

@@ -102,7 +102,7 @@ namespace BelsaZa.Activities.CreateChallengeActivity
         /// </summary>
         private void NewLocationReceived(ActivityRecord currentLocation)
         {
-			mapController?.onstart (currentLocation);
+			mapController?.CenterOnLocation (currentLocation);
 
             if (currentLocation.Accuracy < locationAccuracyThreshold)
             {
